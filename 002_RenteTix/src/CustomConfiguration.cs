@@ -1,0 +1,104 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace RenteTix
+{
+    /// <summary>
+    /// Per-user key/value settings loaded once from custom.config and rewritten in full on every
+    /// SetValue.
+    /// </summary>
+    internal static class CustomConfiguration
+    {
+        static Dictionary<string, string> keyValues;
+
+        static string ConfigFileName;
+
+        public static string Path
+        {
+            get
+            {
+                var p = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
+                p += "\\ET\\MapViewer\\";
+                // Creates the folder on every access so callers can write into it without checking
+                // first.
+                System.IO.Directory.CreateDirectory(p);
+                return p;
+            }
+        }
+
+        public static string ColorRampConfigFile
+        {
+            get
+            {
+                var x = Path + "ColorRamps.config";
+                return x;
+            }
+        }
+
+        static CustomConfiguration()
+        {
+            // Path already ends with a separator, so the extra one yields a doubled backslash,
+            // which Windows path APIs accept.
+            ConfigFileName = Path + "\\custom.config";
+            keyValues = new Dictionary<string, string>();
+
+            // A malformed line (no '=') or a duplicate key throws and ends loading there; keys
+            // read before it are kept and the rest are ignored.
+            try
+            {
+                if (File.Exists(ConfigFileName))
+                {
+                    string[] lines = File.ReadAllLines(ConfigFileName);
+                    foreach (string line in lines)
+                    {
+                        // Splits on every '=', so only the text between the first and second '='
+                        // becomes the value.
+                        string[] parts = line.Split(new char[] { '=' });
+                        parts[0] = parts[0].Trim();
+                        parts[1] = parts[1].Trim();
+                        keyValues.Add(parts[0], parts[1]);
+                    }
+                }
+            }
+            catch
+            {
+            }
+        }
+
+
+        /// <summary>
+        /// Get a parameter value if it exists.
+        /// Where it does not exist an empty string is returned.
+        /// </summary>
+        public static string GetValue(string key)
+        {
+            string v;
+            if (keyValues.TryGetValue(key, out v))
+                return v;
+            else
+                return "";
+        }
+
+        /// <summary>
+        /// Sets a parameter value.
+        /// </summary>
+        public static void SetValue(string key, string value)
+        {
+            if (keyValues.ContainsKey(key))
+            {
+                keyValues[key] = value;
+            }
+            else
+            {
+                keyValues.Add(key, value);
+            }
+            // Writes the whole dictionary back each time; a value containing '=' will not read
+            // back intact.
+            string[] lines = keyValues.Select((kvp) => kvp.Key + "=" + kvp.Value).ToArray();
+            System.IO.File.WriteAllLines(ConfigFileName, lines);
+        }
+
+    }
+
+}
