@@ -120,9 +120,7 @@ namespace Zalbetro.ShapeFile
         }
 
         private object ReadNullShape() {
-            // This reads one more int past the shape type, which ReadNextShape has already
-            // consumed.
-            fileReader.ReadInt32(); //skip internal shape
+            // A null record holds only the shape type, which ReadNextShape has already read.
             return null;
         }
 
@@ -327,8 +325,7 @@ namespace Zalbetro.ShapeFile
                 mp[i] = new PointZ(p.X, p.Y, 0, 0);
             }
             mp.ZRange1 = fileReader.ReadDouble();
-            // This assigns ZRange1 again, so the second value read overwrites the first.
-            mp.ZRange1 = fileReader.ReadDouble();
+            mp.ZRange2 = fileReader.ReadDouble();
             for (int i = 0; i < numpoints; i++)
                 mp[i].Z = fileReader.ReadDouble();
             mp.MRange1 = fileReader.ReadDouble();

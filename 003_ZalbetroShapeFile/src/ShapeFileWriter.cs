@@ -20,10 +20,10 @@ namespace Zalbetro.ShapeFile
         /// </summary>
         private int currentRecord = 0;
         /// <summary>
-        /// Running length of the record data in 16-bit words. The 50-word header is not included,
-        /// although the file length field is written from this value.
+        /// File length in 16-bit words, counting the 50-word header; also where the next record
+        /// starts.
         /// </summary>
-        private int totalSize = 0;
+        private int totalSize = 50;
         /// <summary>
         /// The bounds are set by the first record written. Z and M stay 0 because only XY shapes
         /// are written.
@@ -31,8 +31,8 @@ namespace Zalbetro.ShapeFile
         private double minX, minY, maxX, maxY, minZ = 0, maxZ = 0, minM = 0, maxM = 0;
         private string shapeFileName;
         /// <summary>
-        /// Offsets and lengths in 16-bit words, one pair per record, written to the index file on
-        /// Close.
+        /// Record offsets and content lengths (record header excluded) in 16-bit words, one pair
+        /// per record, written to the index file on Close.
         /// </summary>
         private List<int> indexOffset = new List<int>();
         private List<int> indexLength = new List<int>();
@@ -182,13 +182,13 @@ namespace Zalbetro.ShapeFile
         public void WritePolyline(Polyline polyline) {
             currentRecord++;
             // Content length in bytes: 4 for the type, 32 for the box and 8 for the two counts,
-            // which makes 44, plus 4 per part and 16 per point. It is written as-is into the
-            // record length field.
+            // which makes 44, plus 4 per part and 16 per point. The record length field holds it
+            // in 16-bit words.
             int conlength = 44 + 4 * polyline.NumParts + 16 * polyline.NumPoints;
 
             // write record header
             WriteInt32BigEn(currentRecord);
-            WriteInt32BigEn(conlength);
+            WriteInt32BigEn(conlength / 2);
 
             // write shape data
             this.binWriter.Write((Int32)ShapeTypes.Polyline); //shape type always Polyline
@@ -201,6 +201,7 @@ namespace Zalbetro.ShapeFile
             for (int i = 0; i < polyline.NumPoints; i++)
                 WriteSinglePoint(polyline[i]);
 
+            indexOffset.Add(totalSize);
             // Header plus content, halved into 16-bit words. For example, 2 parts and 10 points
             // give (8 + 212) / 2 = 110.
             totalSize += (8 + conlength) / 2;
@@ -210,8 +211,6 @@ namespace Zalbetro.ShapeFile
                 minY = polyline.BoundingBox.Min.Y;
                 maxX = polyline.BoundingBox.Max.X;
                 maxY = polyline.BoundingBox.Max.Y;
-                // The first record starts at word 50, right after the 100-byte header.
-                indexOffset.Add(50);
             }
             else
             {
@@ -219,11 +218,8 @@ namespace Zalbetro.ShapeFile
                 minY = Math.Min(minY, polyline.BoundingBox.Min.Y);
                 maxX = Math.Max(maxX, polyline.BoundingBox.Max.X);
                 maxY = Math.Max(maxY, polyline.BoundingBox.Max.Y);
-                // Each record starts where the previous one ended.
-                indexOffset.Add(indexOffset.Last() + indexLength.Last());
-
             }
-            indexLength.Add((8 + conlength) / 2);
+            indexLength.Add(conlength / 2);
 
         }
 
@@ -239,12 +235,13 @@ namespace Zalbetro.ShapeFile
 
             // write record header
             WriteInt32BigEn(currentRecord);
-            WriteInt32BigEn(conlength);
+            WriteInt32BigEn(conlength / 2);
 
 
             // write shape data            
             this.binWriter.Write((Int32)ShapeTypes.Point);
             WriteSinglePoint(point);
+            indexOffset.Add(totalSize);
             // update shape bounding box
             totalSize += (8 + conlength) / 2;
             if (currentRecord == 1)
@@ -253,7 +250,6 @@ namespace Zalbetro.ShapeFile
                 minY = point.Y;
                 maxX = point.X;
                 maxY = point.Y;
-                indexOffset.Add(50);
             }
             else
             {
@@ -261,9 +257,8 @@ namespace Zalbetro.ShapeFile
                 minY = Math.Min(minY, point.Y);
                 maxX = Math.Max(maxX, point.X);
                 maxY = Math.Max(maxY, point.Y);
-                indexOffset.Add(indexOffset.Last() + indexLength.Last());
             }
-            indexLength.Add((8 + conlength) / 2);
+            indexLength.Add(conlength / 2);
 
 
         }
