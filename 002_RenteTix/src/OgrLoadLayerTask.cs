@@ -21,9 +21,9 @@ namespace RenteTix
 
         public override void Execute()
         {
-            // Open returns null when cancelled, so the Name assignment below throws in that case.
+            // Open returns null when cancelled; the wait form then ends with Cancel.
             LoadedLayer = OgrReader.Open(GeoFileItem.FullFileName, GeoFileItem.LayerIndex, DataReadMode, DataColumn, cancellationToken);
-            LoadedLayer.Name = GeoFileItem.LayerName;
+            if (LoadedLayer != null) LoadedLayer.Name = GeoFileItem.LayerName;
         }
 
         /// <summary>

@@ -285,10 +285,9 @@ namespace RenteTix
             for (Feature sourceFeature = layer.GetNextFeature(); sourceFeature != null; sourceFeature = layer.GetNextFeature())
             {
                 IBasicGeometry g = featureReader(sourceFeature, featureSet, options);
-                // A null geometry stops the whole read rather than skipping the feature, so later
-                // features are lost.
+                // A feature without geometry is skipped; the features after it are still read.
                 if (g == null)
-                    return;
+                    continue;
                 var destFeature = featureSet.AddFeature(g);
                 if (options.DataReadMode != DataReadMode.None && destFeature != null)
                 {

@@ -16,7 +16,7 @@ namespace RenteTix.Tests
             Directory.Delete(dir, true);
         }
 
-        private static byte[] BigEndian(int value) => BitConverter.GetBytes(value).Reverse().ToArray();
+        private static byte[] BigEndian(int value) => BitConverter.GetBytes(value).AsEnumerable().Reverse().ToArray();
 
         private static int ReadBigEndian(byte[] bytes, int at) => BitConverter.ToInt32(bytes.Skip(at).Take(4).Reverse().ToArray(), 0);
 

@@ -20,7 +20,7 @@ namespace RenteTix.DotSpatialX
         /// Distinct values of a column; null, DBNull and empty strings all collapse into one
         /// "[NULL]" entry.
         /// </summary>
-        public static IEnumerable<object> GetUniqueValues(DataTable table, string field)
+        public static IEnumerable<object> GetUniqueValues(this DataTable table, string field)
         {
             int index = table.Columns.IndexOf(field);
             HashSet<object> results = new HashSet<object>();

@@ -9,7 +9,7 @@ namespace RenteTix.Workplace
     {
         public IMapLayer MapLayer { get; set; }
 
-        public MapViewer.DotSpatialX.Symbology.EtSymbology EtSymbology { get; set; }
+        public RenteTix.DotSpatialX.Symbology.EtSymbology EtSymbology { get; set; }
 
         /// <summary>
         /// Only the file description is copied; MapLayer and EtSymbology stay null until the caller

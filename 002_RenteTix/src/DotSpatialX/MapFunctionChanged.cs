@@ -1,0 +1,4 @@
+namespace RenteTix.DotSpatialX
+{
+    public delegate void MapFunctionChanged(object sender, MapFunctionChangedArgs args);
+}

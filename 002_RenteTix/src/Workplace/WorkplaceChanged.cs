@@ -1,0 +1,4 @@
+namespace RenteTix.Workplace
+{
+    internal delegate void WorkplaceChanged(object sender, WorkplaceChangedEventArgs args);
+}
