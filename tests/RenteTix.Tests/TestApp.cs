@@ -135,6 +135,32 @@ namespace RenteTix.Tests
             timer.Start();
         }
 
+        /// <summary>
+        /// Clicks the main menu's command with this text.
+        /// </summary>
+        public static void Command(MainForm form, string text)
+        {
+            var items = form.MainMenuStrip.Items.OfType<ToolStripMenuItem>().SelectMany(m => m.DropDownItems.OfType<ToolStripMenuItem>());
+            items.Single(i => i.Text == text).PerformClick();
+        }
+
+        /// <summary>
+        /// Sends a mouse event ("Down", "Up", "Move", "DoubleClick", "Wheel") to the control, as
+        /// Windows Forms would.
+        /// </summary>
+        public static void Mouse(Control control, string kind, MouseButtons button, System.Drawing.Point at, int delta = 0)
+        {
+            var handler = typeof(Control).GetMethod("OnMouse" + kind, BindingFlags.NonPublic | BindingFlags.Instance);
+            handler.Invoke(control, new object[] { new MouseEventArgs(button, kind == "DoubleClick" ? 2 : 1, at.X, at.Y, delta) });
+        }
+
+        public static void Click(Control control, MouseButtons button, System.Drawing.Point at)
+        {
+            Mouse(control, "Move", MouseButtons.None, at);
+            Mouse(control, "Down", button, at);
+            Mouse(control, "Up", button, at);
+        }
+
         public static T Find<T>(Control parent, string name) where T : Control
         {
             return (T)parent.Controls.Find(name, true).Single();
