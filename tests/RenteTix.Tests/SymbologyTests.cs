@@ -65,9 +65,10 @@ namespace RenteTix.Tests
         public void SingleSymbologyFromTheDialogDrawsWithTheRampsFirstColour()
         {
             var layer = AddWells();
-            Assert.Empty(ApplySymbology(layer, 0, null, 2));
+            Assert.Empty(ApplySymbology(layer, 1, "name"));
+            Assert.Empty(ApplySymbology(layer, 0, null));
             Assert.IsType<EtSingleSymbology>(layer.EtSymbology);
-            Assert.Equal(ColorRamp.All[2][0], layer.EtSymbology.Categories[0].Color);
+            Assert.Equal(ColorRamp.All[0][0], layer.EtSymbology.Categories[0].Color);
             AssertWellsDrawnByCategories(layer);
         }
 
