@@ -64,7 +64,7 @@ namespace RenteTix
 
         private Workplace.Layer SelectedLayer
         {
-            get { return workplace.Layers.FirstOrDefault(l => l.MapLayer == map.Layers.SelectedLayer); }
+            get { return map.Layers.SelectedLayer == null ? null : workplace.GetLayerByMapLayer(map.Layers.SelectedLayer); }
         }
 
         #region Layers
@@ -93,7 +93,7 @@ namespace RenteTix
             }
         }
 
-        internal void AddGeoFileItems(IEnumerable<GeoFileItem> items)
+        private void AddGeoFileItems(IEnumerable<GeoFileItem> items)
         {
             foreach (var task in LoadDataSets(items))
                 AddLayer(task.GeoFileItem, task.LoadedLayer, null, null);
@@ -221,20 +221,16 @@ namespace RenteTix
             {
                 if (dialog.ShowDialog(this) != DialogResult.OK || !dialog.SymbologyControl.Modified) return;
                 layer.EtSymbology = dialog.SymbologyControl.Symbology;
+                // The new scheme changes the layer, which redraws the map and the legend.
                 ApplySymbology(layer, null);
-                map.Invalidate();
-                legend.Invalidate();
             }
         }
 
-        internal ViewAttributeDataForm ShowAttributeTable()
+        internal void ShowAttributeTable()
         {
             var layer = SelectedLayer;
             var featureLayer = layer == null ? null : layer.MapLayer as FeatureLayer;
-            if (featureLayer == null) return null;
-            var form = new ViewAttributeDataForm(featureLayer);
-            form.Show(this);
-            return form;
+            if (featureLayer != null) new ViewAttributeDataForm(featureLayer).Show(this);
         }
 
         #endregion

@@ -17,9 +17,7 @@ namespace OSGeo.OSR
         [DllImport(Native.Lib)] static extern unsafe int OSRImportFromWkt(IntPtr h, byte** wkt);
         [DllImport(Native.Lib)] static extern int OSRImportFromESRI(IntPtr h, string[] lines);
         [DllImport(Native.Lib)] static extern int OSRExportToProj4(IntPtr h, out IntPtr proj4);
-        [DllImport(Native.Lib)] static extern int OSRExportToWkt(IntPtr h, out IntPtr wkt);
         [DllImport(Native.Lib)] static extern int OSRIsGeographic(IntPtr h);
-        [DllImport(Native.Lib)] static extern int OSRIsProjected(IntPtr h);
         [DllImport(Native.Lib)] static extern double OSRGetLinearUnits(IntPtr h, IntPtr name);
         [DllImport(Native.Lib)] static extern double OSRGetAngularUnits(IntPtr h, IntPtr name);
 
@@ -70,15 +68,7 @@ namespace OSGeo.OSR
             return err;
         }
 
-        public int ExportToWkt(out string wkt)
-        {
-            int err = OSRExportToWkt(handle, out IntPtr p);
-            wkt = Native.Take(p);
-            return err;
-        }
-
         public int IsGeographic() => OSRIsGeographic(handle);
-        public int IsProjected() => OSRIsProjected(handle);
         public double GetLinearUnits() => OSRGetLinearUnits(handle, IntPtr.Zero);
         public double GetAngularUnits() => OSRGetAngularUnits(handle, IntPtr.Zero);
 

@@ -110,11 +110,6 @@ namespace DotSpatial.Data
             if (other == null) return this;
             return new Extent(Math.Min(MinX, other.MinX), Math.Min(MinY, other.MinY), Math.Max(MaxX, other.MaxX), Math.Max(MaxY, other.MaxY));
         }
-
-        public bool Intersects(IEnvelope e)
-        {
-            return !e.IsNull && e.MinX <= MaxX && e.MaxX >= MinX && e.MinY <= MaxY && e.MaxY >= MinY;
-        }
     }
 
     public class ExtentArgs : EventArgs
