@@ -184,7 +184,7 @@ namespace RenteTix
         }
 
         /// <summary>
-        /// Each layer of the geodatabase becomes one item, loaded through OGR.
+        /// Each layer of the geodatabase that has geometry becomes one item, loaded through OGR; tables are passed over.
         /// </summary>
         internal void AddFileGeodatabase(string folder)
         {
@@ -197,7 +197,8 @@ namespace RenteTix
                     return;
                 }
                 for (int i = 0; i < dataSource.GetLayerCount(); i++)
-                    items.Add(new GeoFileItem() { FileType = GeoFileType.FileGdb, FullFileName = folder, LayerIndex = i, LayerName = dataSource.GetLayerByIndex(i).GetName() });
+                    if (dataSource.GetLayerByIndex(i).GetGeomType() != wkbGeometryType.wkbNone)
+                        items.Add(new GeoFileItem() { FileType = GeoFileType.FileGdb, FullFileName = folder, LayerIndex = i, LayerName = dataSource.GetLayerByIndex(i).GetName() });
             }
             AddGeoFileItems(items);
         }

@@ -68,13 +68,13 @@ namespace RenteTix.Tests
         }
 
         [Fact]
-        public void AddFileGeodatabaseLoadsEveryLayerAndKeepsFeaturesAfterOneWithoutGeometry()
+        public void AddFileGeodatabaseLoadsEveryFeatureLayerPassesOverTablesAndKeepsFeaturesAfterOneWithoutGeometry()
         {
             var gdb = TestData.Geodatabase(TestApp.NewFolder());
             var layers = Add(f => f.AddFileGeodatabase(gdb));
 
             Assert.Equal(new[] { "roads", "wells" }, layers.Select(l => l.LayerName));
-            Assert.Equal(new[] { 0, 1 }, layers.Select(l => l.LayerIndex));
+            Assert.Equal(new[] { 0, 2 }, layers.Select(l => l.LayerIndex));
             Assert.All(layers, l => Assert.Equal(GeoFileType.FileGdb, l.FileType));
             var roads = (IFeatureSet)layers[0].MapLayer.DataSet;
             Assert.Equal("roads", roads.Name);

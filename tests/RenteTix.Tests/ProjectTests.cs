@@ -62,23 +62,56 @@ namespace RenteTix.Tests
         public void SendToProductRunsTheRegisteredProductWithTheLayersLine()
         {
             var wells = SymbologyTests.AddWells();
-            using (var register = Process.Start("mono", "\"" + Path.Combine(StandInFolder, "EtSurfaceWin.exe") + "\" --register ETSurface"))
-                register.WaitForExit();
-            var received = Path.Combine(StandInFolder, "received.txt");
-            File.Delete(received);
+            using (new RegistryRestorer(@"Software\PrivaLinTechniques\ETSurface"))
+            {
+                using (var register = Process.Start("mono", "\"" + Path.Combine(StandInFolder, "EtSurfaceWin.exe") + "\" --register ETSurface"))
+                    register.WaitForExit();
+                var received = Path.Combine(StandInFolder, "received.txt");
+                File.Delete(received);
 
-            Assert.Empty(TestApp.Run(f => f.SendToProduct(ExternalProductSupport.EtSurfaceProductName)));
-            TestApp.WaitFor(() => File.Exists(received) && new FileInfo(received).Length > 0 ? received : null);
-            Assert.Equal(wells.ToString(), File.ReadAllText(received));
+                Assert.Empty(TestApp.Run(f => f.SendToProduct(ExternalProductSupport.EtSurfaceProductName)));
+                TestApp.WaitFor(() => File.Exists(received) && new FileInfo(received).Length > 0 ? received : null);
+                Assert.Equal(wells.ToString(), File.ReadAllText(received));
+            }
         }
 
         [Fact]
         public void SendToProductThatIsNotInstalledTellsTheUser()
         {
-            using (var key = Registry.CurrentUser.CreateSubKey(@"Software\PrivaLinTechniques\ETGeoWizards"))
-                key.SetValue("InstallPath", TestApp.NewFolder());
-            var messages = TestApp.Run(f => f.SendToProduct(ExternalProductSupport.EtGeoWizardsProductName));
-            Assert.Equal(new[] { "Et GeoWizards is not installed." }, messages);
+            using (new RegistryRestorer(@"Software\PrivaLinTechniques\ETGeoWizards"))
+            {
+                using (var key = Registry.CurrentUser.CreateSubKey(@"Software\PrivaLinTechniques\ETGeoWizards"))
+                    key.SetValue("InstallPath", TestApp.NewFolder());
+                var messages = TestApp.Run(f => f.SendToProduct(ExternalProductSupport.EtGeoWizardsProductName));
+                Assert.Equal(new[] { "Et GeoWizards is not installed." }, messages);
+            }
+        }
+
+        /// <summary>
+        /// Puts the user's InstallPath of a product back as it was, or deletes the keys that the test made.
+        /// </summary>
+        private sealed class RegistryRestorer : IDisposable
+        {
+            private readonly string path, created;
+            private readonly object installPath;
+
+            public RegistryRestorer(string path)
+            {
+                this.path = path;
+                created = new[] { @"Software\PrivaLinTechniques", path }.FirstOrDefault(k =>
+                {
+                    using (var key = Registry.CurrentUser.OpenSubKey(k)) return key == null;
+                });
+                using (var key = Registry.CurrentUser.OpenSubKey(path)) installPath = key?.GetValue("InstallPath");
+            }
+
+            public void Dispose()
+            {
+                if (created != null) Registry.CurrentUser.DeleteSubKeyTree(created, false);
+                else using (var key = Registry.CurrentUser.CreateSubKey(path))
+                    if (installPath == null) key.DeleteValue("InstallPath", false);
+                    else key.SetValue("InstallPath", installPath);
+            }
         }
     }
 }

@@ -138,5 +138,28 @@ namespace RenteTix.Tests
             Assert.Equal("Selected 0 of 3 records.", status());
             TestApp.Ui(f => form.Close());
         }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ClosingTheAttributeTableKeepsTheSelectionMadeOnTheMap(bool selectedOnly)
+        {
+            var layer = AddWells();
+            var featureLayer = (FeatureLayer)layer.MapLayer;
+            var form = TestApp.Ui(f =>
+            {
+                TestApp.Command(f, "&Select");
+                TestApp.Click(f.map, MouseButtons.Left, f.map.ProjToPixel(new Coordinate(3000, 2000)));
+                f.map.Layers.SelectedLayer = layer.MapLayer;
+                TestApp.Command(f, "A&ttribute Table...");
+                return f.OwnedForms.OfType<ViewAttributeDataForm>().Single();
+            });
+            TestApp.Ui(f =>
+            {
+                if (selectedOnly) TestApp.Find<ToolStrip>(form, "toolStrip").Items["tsbSelectedOnly"].PerformClick();
+                form.Close();
+            });
+            Assert.Equal(new[] { 1 }, TestApp.Ui(f => featureLayer.Selection.ToArray()));
+        }
     }
 }

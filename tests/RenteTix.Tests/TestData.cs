@@ -45,8 +45,8 @@ namespace RenteTix.Tests
         }
 
         /// <summary>
-        /// A file geodatabase with a line layer "roads" whose second feature has no geometry, and
-        /// a point layer "wells".
+        /// A file geodatabase with a line layer "roads" whose second feature has no geometry, a
+        /// table "owners" without geometry, and a point layer "wells".
         /// </summary>
         public static string Geodatabase(string folder)
         {
@@ -57,6 +57,9 @@ namespace RenteTix.Tests
                 + "{\"type\":\"Feature\",\"properties\":{\"road\":\"B2\"},\"geometry\":{\"type\":\"LineString\",\"coordinates\":[[10,10],[20,5]]}}]}");
             var gdb = Path.Combine(folder, "survey.gdb");
             TestApp.Gdal("ogr2ogr", "-f OpenFileGDB -a_srs EPSG:32633 -nlt LINESTRING -nln roads \"" + gdb + "\" \"" + json + "\"");
+            var csv = Path.Combine(folder, "owners.csv");
+            File.WriteAllText(csv, "owner,road\nLind,A1\n");
+            TestApp.Gdal("ogr2ogr", "-f OpenFileGDB -update -nln owners \"" + gdb + "\" \"" + csv + "\"");
             TestApp.Gdal("ogr2ogr", "-f OpenFileGDB -update -a_srs EPSG:32633 -nln wells \"" + gdb + "\" \"" + Points(folder) + "\"");
             return gdb;
         }

@@ -73,6 +73,8 @@ namespace RenteTix.DotSpatialX
 
         protected override void Dispose(bool disposing)
         {
+            // The grid clears its own selection while it is disposed; the layer keeps its selection.
+            SuspendSelectionChanged = true;
             if (disposing && (components != null))
             {
                 components.Dispose();
