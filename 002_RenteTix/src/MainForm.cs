@@ -197,8 +197,11 @@ namespace RenteTix
                     return;
                 }
                 for (int i = 0; i < dataSource.GetLayerCount(); i++)
-                    if (dataSource.GetLayerByIndex(i).GetGeomType() != wkbGeometryType.wkbNone)
-                        items.Add(new GeoFileItem() { FileType = GeoFileType.FileGdb, FullFileName = folder, LayerIndex = i, LayerName = dataSource.GetLayerByIndex(i).GetName() });
+                {
+                    var layer = dataSource.GetLayerByIndex(i);
+                    if (layer.GetGeomType() != wkbGeometryType.wkbNone)
+                        items.Add(new GeoFileItem() { FileType = GeoFileType.FileGdb, FullFileName = folder, LayerIndex = i, LayerName = layer.GetName() });
+                }
             }
             AddGeoFileItems(items);
         }
