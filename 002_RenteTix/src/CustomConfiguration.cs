@@ -43,8 +43,7 @@ namespace RenteTix
             ConfigFileName = Path + "\\custom.config";
             keyValues = new Dictionary<string, string>();
 
-            // A malformed line (no '=') or a duplicate key throws and ends loading there; keys
-            // read before it are kept and the rest are ignored.
+            // A line without '=' is passed over, and a later duplicate key wins.
             try
             {
                 if (File.Exists(ConfigFileName))
@@ -52,12 +51,12 @@ namespace RenteTix
                     string[] lines = File.ReadAllLines(ConfigFileName);
                     foreach (string line in lines)
                     {
-                        // Splits on every '=', so only the text between the first and second '='
-                        // becomes the value.
-                        string[] parts = line.Split(new char[] { '=' });
+                        // Splits on the first '=' only, so the value may hold '=' itself.
+                        string[] parts = line.Split(new char[] { '=' }, 2);
+                        if (parts.Length < 2) continue;
                         parts[0] = parts[0].Trim();
                         parts[1] = parts[1].Trim();
-                        keyValues.Add(parts[0], parts[1]);
+                        keyValues[parts[0]] = parts[1];
                     }
                 }
             }
@@ -93,8 +92,7 @@ namespace RenteTix
             {
                 keyValues.Add(key, value);
             }
-            // Writes the whole dictionary back each time; a value containing '=' will not read
-            // back intact.
+            // Writes the whole dictionary back each time.
             string[] lines = keyValues.Select((kvp) => kvp.Key + "=" + kvp.Value).ToArray();
             System.IO.File.WriteAllLines(ConfigFileName, lines);
         }

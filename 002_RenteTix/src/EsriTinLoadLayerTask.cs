@@ -21,13 +21,13 @@ namespace RenteTix
 
         public ProjectionInfo GetProjection(string location)
         {
-            // The projection is stored in prj.adf inside the TIN folder; a missing file throws,
-            // unlike a bad projection string.
+            // The projection is stored in prj.adf inside the TIN folder; a missing file, like a bad
+            // projection string, gives no projection.
             var projFile = location + "\\prj.adf";
 
-            var txt = File.ReadAllText(projFile);
             try
             {
+                var txt = File.ReadAllText(projFile);
                 return ProjectionInfo.FromEsriString(txt);
             }
             catch

@@ -53,12 +53,14 @@ namespace RenteTix
             // A missing key or value gives null, so an empty or absent per-user entry falls
             // through to the machine-wide one below.
             result = (string)currentUserKey?.GetValue(productData.InstallPathKey, null);
+            currentUserKey?.Dispose();
 
             if (string.IsNullOrEmpty(result))
             {
                 // Check all users if none found for current user
                 var allUsersKey     = Registry.LocalMachine.OpenSubKey(configurationPath);
                 result = (string)allUsersKey?.GetValue(productData.InstallPathKey, null);
+                allUsersKey?.Dispose();
             }
 
             // The dummy test application uses a fixed development path
@@ -78,8 +80,9 @@ namespace RenteTix
             ExternalProductData productData = Products[productName];
 
             var installPath = GetProductInstallationPath(productName);
-            // Last() throws on an empty string and a null path fails before it, so an uninstalled
-            // product raises here. "C:\Et" becomes "C:\Et\EtSurfaceWin.exe".
+            // An uninstalled product has no path and gives null. "C:\Et" becomes
+            // "C:\Et\EtSurfaceWin.exe".
+            if (string.IsNullOrEmpty(installPath)) return null;
             if (installPath.Last() != '\\') installPath = installPath + @"\";
 
             var result = installPath + productData.Executable;

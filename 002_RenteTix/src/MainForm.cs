@@ -280,15 +280,8 @@ namespace RenteTix
 
         internal void SendToProduct(string productName)
         {
-            string exe = null;
-            try
-            {
-                exe = ExternalProductSupport.GetProductExeFullPath(productName);
-            }
-            catch (Exception)
-            {
-                // GetProductExeFullPath throws when the product has no installation path.
-            }
+            // Null when the product has no installation path.
+            var exe = ExternalProductSupport.GetProductExeFullPath(productName);
             var name = ExternalProductSupport.Products[productName].ProductName;
             if (exe == null || !File.Exists(exe))
             {

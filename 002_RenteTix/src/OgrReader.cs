@@ -101,12 +101,15 @@ namespace RenteTix
         /// </summary>
         /// <param name="row">Data row of FeatureSet feature</param>
         /// <param name="feature">OGR feature</param>
-        static private void PopulateDataRow(DataRow row, Feature feature, object lockObject = null)
+        /// <param name="column">The one field to copy, or null for every field</param>
+        static private void PopulateDataRow(DataRow row, Feature feature, object lockObject = null, string column = null)
         {
             int n = feature.GetFieldCount();
             object[] values = new object[n];
             for (int i = 0; i < n; i++)
             {
+                if (column != null && feature.GetFieldDefnRef(i).GetName() != column)
+                    continue;
                 switch (feature.GetFieldType(i))
                 {
                     case FieldType.OFTDate:
@@ -116,6 +119,10 @@ namespace RenteTix
                             int year, month, day, hour, minute, nTZ;
                             float second;
                             feature.GetFieldAsDateTime(i, out year, out month, out day, out hour, out minute, out second, out nTZ);
+                            // A time field has no date parts; its time is kept on 1 January of
+                            // year 1.
+                            if (feature.GetFieldType(i) == FieldType.OFTTime && feature.IsFieldSetAndNotNull(i))
+                                year = month = day = 1;
                             try
                             {
                                 // Seconds are rounded to whole seconds; a date GDAL reports as
@@ -222,9 +229,13 @@ namespace RenteTix
         static private IBasicGeometry ReadPolygonFeature(Feature sourceFeature, FeatureSet featureSet, ReaderOptions options)
         {
             Geometry ogrGeometry = sourceFeature.GetGeometryRef();
+            if (ogrGeometry == null)
+                return null;
+            // Curved geometry is made linear first, so a curved multipolygon is read as a
+            // multipolygon.
+            if (ogrGeometry.HasCurveGeometry(0) == 1)
+                ogrGeometry = ogrGeometry.GetLinearGeometry(2.0, null);
             var geoType = ogrGeometry.GetGeometryType();
-            // Any curved geometry takes this branch, so curved multipolygons are read as a single
-            // polygon.
             if (geoType == wkbGeometryType.wkbPolygon || geoType == wkbGeometryType.wkbPolygon25D || geoType == wkbGeometryType.wkbPolygonM || geoType == wkbGeometryType.wkbPolygonZM || ogrGeometry.HasCurveGeometry(0) == 1)
             {
                 return GetPolygonFromGeo(ogrGeometry);
@@ -255,10 +266,15 @@ namespace RenteTix
             {
                 geo = geo.GetLinearGeometry(2.0, null);
             }
-            // After linearising, a multi or compound result has no points of its own; only its
-            // first part is used.
+            // After linearising, a multi result has no points of its own; each of its parts
+            // becomes a line.
             if (geo.GetPointCount() == 0 && geo.GetGeometryCount() > 0)
-                geo = geo.GetGeometryRef(0);
+            {
+                var lines = new LineString[geo.GetGeometryCount()];
+                for (int i = 0; i < lines.Length; i++)
+                    lines[i] = new LineString(GetGeoCoordinates(geo.GetGeometryRef(i)));
+                return new MultiLineString(lines);
+            }
             IEnumerable<Coordinate> coords = GetGeoCoordinates(geo);
             IBasicGeometry result = new LineString(coords);
             return result;
@@ -267,7 +283,12 @@ namespace RenteTix
         static private IBasicGeometry ReadPointFeature(Feature sourceFeature, FeatureSet featureSet, ReaderOptions options)
         {
             Geometry geo = sourceFeature.GetGeometryRef();
-            IEnumerable<Coordinate> coords = GetGeoCoordinates(geo);
+            if (geo == null)
+                return null;
+            // A multipoint has no points of its own, only its parts do.
+            var coords = new List<Coordinate>(GetGeoCoordinates(geo));
+            for (int i = 0; i < geo.GetGeometryCount(); i++)
+                coords.AddRange(GetGeoCoordinates(geo.GetGeometryRef(i)));
             IBasicGeometry result = new MultiPoint(coords);
             return result;
         }
@@ -282,7 +303,7 @@ namespace RenteTix
         {
             options.UseLock = false;
 
-            for (Feature sourceFeature = layer.GetNextFeature(); sourceFeature != null; sourceFeature = layer.GetNextFeature())
+            for (Feature sourceFeature = layer.GetNextFeature(); sourceFeature != null && !options.CancellationToken.IsCancellationRequested; sourceFeature = layer.GetNextFeature())
             {
                 IBasicGeometry g = featureReader(sourceFeature, featureSet, options);
                 // A feature without geometry is skipped; the features after it are still read.
@@ -291,9 +312,8 @@ namespace RenteTix
                 var destFeature = featureSet.AddFeature(g);
                 if (options.DataReadMode != DataReadMode.None && destFeature != null)
                 {
-                    // DataReadMode SingleColumn behaves like AllColumns here: every field is
-                    // copied.
-                    PopulateDataRow(destFeature.DataRow, sourceFeature);
+                    // DataReadMode SingleColumn copies only the field named by DataColumn.
+                    PopulateDataRow(destFeature.DataRow, sourceFeature, null, options.DataReadMode == DataReadMode.SingleColumn ? options.DataColumn : null);
                 }
             }
         }
@@ -304,6 +324,8 @@ namespace RenteTix
         static private void SetProjection(FeatureSet featureSet, Layer ogrLayer)
         {
             var spatialRef = ogrLayer.GetSpatialRef();
+            if (spatialRef == null)
+                return;
 
             string proj;
             spatialRef.ExportToProj4(out proj);
@@ -331,6 +353,8 @@ namespace RenteTix
                 ogrDriver = Ogr.GetDriverByName("OpenFileGDB");
                 dataSource = ogrDriver.Open(fileName, 0);
             }
+            // Closed when Open returns or throws.
+            using DataSource openedDataSource = dataSource;
             Layer layer = dataSource.GetLayerByIndex(layerIndex);
 
             FeatureSet fs;
@@ -341,10 +365,11 @@ namespace RenteTix
                 DataColumn = columnName
             };
 
-            // Reads the first feature only to record its FID, then rewinds; an empty layer gives
-            // null here and throws.
+            // Reads the first feature only to record its FID, then rewinds; an empty layer has
+            // none and keeps 0.
             var firstFeature = layer.GetNextFeature();
-            options.FirstFeatureIndex = Convert.ToInt32(firstFeature.GetFID());
+            if (firstFeature != null)
+                options.FirstFeatureIndex = Convert.ToInt32(firstFeature.GetFID());
             layer.ResetReading();
 
             // Both single and multi geometry types of a family share one reader, which handles
@@ -397,8 +422,7 @@ namespace RenteTix
                     throw new Exception("Unsupported shape type: " + layer.GetGeomType().ToString());
             }
             SetProjection(fs, layer);
-            // Cancellation is checked only after everything has been read, so a cancel saves no
-            // work, only the result.
+            // A cancel stops the read at the next feature and gives no result.
             if (cancel.IsCancellationRequested)
                 return null;
             return fs;

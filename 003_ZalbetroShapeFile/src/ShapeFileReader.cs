@@ -37,7 +37,7 @@ namespace Zalbetro.ShapeFile
         /// <param name="filename">The Shapefile's path.</param>
         public ShapeFileReader(string filename) {
             //build required filenames
-            string path = Path.GetDirectoryName(filename) + "\\" + Path.GetFileNameWithoutExtension(filename);
+            string path = Path.Combine(Path.GetDirectoryName(filename), Path.GetFileNameWithoutExtension(filename));
             // The companion file names share the path and base name and differ only by extension,
             // so any given extension is replaced.
             fileNameSHP = path + ".SHP";
@@ -49,7 +49,15 @@ namespace Zalbetro.ShapeFile
             // Reads from fs directly; bs is never used.
             this.fileReader = new BinaryReader(fs);
             //read header
-            ReadMainHeader();
+            try
+            {
+                ReadMainHeader();
+            }
+            catch
+            {
+                fs.Close();
+                throw;
+            }
         }
 
         #endregion
@@ -99,13 +107,6 @@ namespace Zalbetro.ShapeFile
             this.mainFileHeader.MaxZ = fileReader.ReadDouble();
             this.mainFileHeader.MinM = fileReader.ReadDouble();
             this.mainFileHeader.MaxM = fileReader.ReadDouble();
-
-            // The Z and M ranges just read from the header are replaced with empty-range
-            // sentinels, so the header values are not kept.
-            this.mainFileHeader.MinZ = double.MaxValue;
-            this.mainFileHeader.MaxZ = double.MinValue;
-            this.mainFileHeader.MinM = double.MaxValue;
-            this.mainFileHeader.MaxM = double.MinValue;
         }
 
         /// <summary>

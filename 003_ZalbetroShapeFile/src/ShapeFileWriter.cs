@@ -102,8 +102,8 @@ namespace Zalbetro.ShapeFile
         /// Writes the Shapefile's header.
         /// </summary>
         public void WriteHeader() {
-            // Overwrites the placeholder at the start of the file; the writer's position is left
-            // at byte 100 afterwards.
+            // Overwrites the placeholder at the start of the file; the writer's position goes back
+            // to the end afterwards, so more records follow the last one.
             this.binWriter.Seek(0, SeekOrigin.Begin);
             // Values 9994 and 1000 are the fixed file code and version that the reader expects in
             // the same places.
@@ -120,6 +120,7 @@ namespace Zalbetro.ShapeFile
             this.binWriter.Write(maxZ);
             this.binWriter.Write(minM);
             this.binWriter.Write(maxM);
+            this.binWriter.Seek(0, SeekOrigin.End);
         }
 
         /// <summary>

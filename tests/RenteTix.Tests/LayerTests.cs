@@ -84,6 +84,21 @@ namespace RenteTix.Tests
         }
 
         [Fact]
+        public void AddFileGeodatabaseReadsEveryPartOfMultiAndCurvedFeaturesAndEmptyLayers()
+        {
+            var gdb = TestData.MultiPartGeodatabase(TestApp.NewFolder());
+            var sets = Add(f => f.AddFileGeodatabase(gdb)).Select(l => (IFeatureSet)l.MapLayer.DataSet).ToArray();
+
+            Assert.Equal(new[] { "lakes", "pipes", "sites", "empty" }, sets.Select(s => s.Name));
+            var lakes = Assert.IsType<MultiPolygon>(sets[0].Features.Single().BasicGeometry);
+            Assert.Equal(2, lakes.Polygons.Length);
+            Assert.All(lakes.Polygons, p => Assert.Empty(p.Holes));
+            Assert.Equal(new[] { 2, 2 }, sets[1].Features.Single().BasicGeometry.Parts.Select(p => p.Count));
+            Assert.Equal(new[] { 1.0, 2 }, sets[2].Features.Single().BasicGeometry.Coordinates.Select(c => c.X));
+            Assert.Empty(sets[3].Features);
+        }
+
+        [Fact]
         public void CancelOnTheWaitFormStopsGeodatabaseLoad()
         {
             var gdb = TestData.LargeGeodatabase(TestApp.NewFolder());
@@ -105,6 +120,10 @@ namespace RenteTix.Tests
             Assert.Equal(new[] { 12.5, 15 }, triangles.DataTable.Rows.Cast<System.Data.DataRow>().Select(r => (double)r["Height"]));
             Assert.False(triangles.Projection.IsLatLon);
             Assert.Equal(layer.EtSymbology.Categories[0].Color.ToArgb(), ColorAt(3, 3).ToArgb());
+
+            // Without prj.adf the TIN still loads.
+            System.IO.File.Delete(System.IO.Path.Combine(tin, "prj.adf"));
+            Assert.Equal(2, ((IFeatureSet)Add(f => f.AddTin(tin)).Single().MapLayer.DataSet).Features.Count);
         }
 
         [Fact]

@@ -34,7 +34,11 @@ namespace RenteTix.Tests
                 TestApp.Command(f, command);
                 foreach (var p in Clicks) TestApp.Click(f.map, MouseButtons.Left, p);
                 clicked = Clicks.Select(p => f.map.PixelToProj(p)).ToArray();
-                return f.lblStatus.Text;
+                var drawn = f.lblStatus.Text;
+                // A right click finishes the measure, which stays.
+                TestApp.Click(f.map, MouseButtons.Right, Clicks.Last());
+                Assert.Equal(drawn, f.lblStatus.Text);
+                return drawn;
             });
             at = clicked;
             return text;
@@ -145,6 +149,10 @@ namespace RenteTix.Tests
             {
                 var layer = (FeatureLayer)f.workplace.Layers.Single().MapLayer;
                 TestApp.Command(f, "&Select");
+                // A middle-button pan gives the map back in Select mode.
+                TestApp.Mouse(f.map, "Down", MouseButtons.Middle, new Point(200, 200));
+                TestApp.Mouse(f.map, "Move", MouseButtons.Middle, new Point(210, 200));
+                TestApp.Mouse(f.map, "Up", MouseButtons.Middle, new Point(210, 200));
                 TestApp.Click(f.map, MouseButtons.Left, f.map.ProjToPixel(new Coordinate(3000, 2000)));
                 Assert.Equal(new[] { 1 }, layer.Selection.ToArray());
                 TestApp.Command(f, "&Clear Selection");

@@ -25,7 +25,7 @@ namespace RenteTix.Tests
         {
             var folder = TestApp.NewFolder();
             var wells = SymbologyTests.AddWells();
-            Assert.Empty(SymbologyTests.ApplySymbology(wells, 1, "name"));
+            Assert.Empty(SymbologyTests.ApplySymbology(wells, 1, "kind"));
             Assert.Empty(TestApp.Run(f => f.AddLayerFiles(new[] { TestData.Grid(folder, ".tif") })));
             var project = Path.Combine(folder, "survey.rtx");
             var before = TestApp.Ui(f =>
@@ -45,6 +45,9 @@ namespace RenteTix.Tests
             var reopened = TestApp.Ui(f => f.workplace.Layers.First());
             Assert.IsType<EtUniqueSymbology>(reopened.EtSymbology);
             SymbologyTests.AssertWellsDrawnByCategories(reopened);
+            // The reopened categories of the integer field still pick their wells.
+            var table = ((DotSpatial.Data.IFeatureSet)reopened.MapLayer.DataSet).DataTable;
+            Assert.All(reopened.EtSymbology.Categories.Cast<EtUniqueCategory>(), c => Assert.NotEmpty(table.Select(c.GetFilterExpression())));
         }
 
         [Fact]

@@ -184,7 +184,12 @@ namespace RenteTix.Tests
             writer.WritePolyline(line);
             writer.Close();
 
-            ShapeFileReader reader = new ShapeFileReader(points);
+            // A bare file name opens in the current folder.
+            string cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = dir;
+            ShapeFileReader reader;
+            try { reader = new ShapeFileReader("points.shp"); }
+            finally { Environment.CurrentDirectory = cwd; }
             Assert.Equal(ShapeTypes.Point, reader.MainHeader.ShapeType);
             Assert.Equal(new Box(-3, 2, 1, 5), reader.MainHeader.BoundingBox);
             Assert.True(reader.MoveNext());

@@ -1,6 +1,9 @@
 using System;
+using System.ComponentModel;
 using System.Data;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using DotSpatial.Data;
 using DotSpatial.Symbology;
@@ -83,17 +86,48 @@ namespace RenteTix.Tests
             AssertWellsDrawnByCategories(layer);
         }
 
-        [Fact]
-        public void ClassifiedFromTheDialogDrawsEachHeightInItsClass()
+        [Theory]
+        [InlineData(null)]
+        [InlineData("de-DE")]
+        public void ClassifiedFromTheDialogDrawsEachHeightInItsClass(string culture)
         {
             var layer = AddWells();
-            Assert.Empty(ApplySymbology(layer, 2, "height", -1, true, 7));
+            // The main window's thread runs the command in the test thread's culture.
+            var before = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = culture == null ? before : new CultureInfo(culture);
+            try
+            {
+                Assert.Empty(ApplySymbology(layer, 2, "height", -1, true, 7));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = before;
+            }
             var classes = Assert.IsType<EtClassifiedSymbology>(layer.EtSymbology).Categories.Cast<EtClassCategory>().ToList();
             Assert.Equal(7.25, classes.First().Min);
             Assert.Equal(30, classes.Last().Max);
             AssertWellsDrawnByCategories(layer);
             // The three heights fall in three different classes.
             Assert.Equal(3, Wells.Select(w => LayerTests.ColorAt(w[0], w[1])).Distinct().Count());
+        }
+
+        [Fact]
+        public void ClassifiedPassesOverEmptyCellsAndGivesAFieldWithoutValuesOneClass()
+        {
+            var layer = LayerTests.Add(f => f.AddLayerFiles(new[] { TestData.PointsWithEmptyCells(TestApp.NewFolder()) })).Single();
+            Assert.Empty(ApplySymbology(layer, 2, "height", -1, true, 2));
+            Assert.Equal(new[] { 10.0, 15, 15, 20 }, layer.EtSymbology.Categories.Cast<EtClassCategory>().SelectMany(c => new[] { c.Min, c.Max }));
+            Assert.Empty(ApplySymbology(layer, 2, "depth"));
+            Assert.Single(layer.EtSymbology.Categories);
+        }
+
+        [Fact]
+        public void UniqueValuesOverAHundredOpenAgainInTheDialog()
+        {
+            var layer = LayerTests.Add(f => f.AddLayerFiles(new[] { TestData.ManyPoints(TestApp.NewFolder(), 101) })).Single();
+            Assert.Empty(ApplySymbology(layer, 1, "id"));
+            Assert.Equal(101, layer.EtSymbology.Categories.Count);
+            Assert.Empty(ApplySymbology(layer, 1, "id", -1, false));
         }
 
         [Fact]
@@ -120,6 +154,9 @@ namespace RenteTix.Tests
             });
             Func<string, ToolStripItem> item = text => form.Controls.OfType<ToolStrip>().SelectMany(s => s.Items.Cast<ToolStripItem>()).Single(i => i.Text == text);
             Func<string> status = () => TestApp.Ui(f => form.Controls.OfType<StatusStrip>().Single().Items[0].Text);
+            // Sorted by name, the grid shows the wells 1, 0, 2.
+            var grid = TestApp.Find<DataGridView>(form, "dataGridView");
+            TestApp.Ui(f => grid.Sort(grid.Columns["name"], ListSortDirection.Ascending));
 
             TestApp.Run<SQLExpressionDialog>(f => item("Filter Selection").PerformClick(), dialog =>
             {
@@ -127,6 +164,7 @@ namespace RenteTix.Tests
                 TestApp.Find<Button>(dialog, "btnOK").PerformClick();
             });
             Assert.Equal(new[] { 0, 2 }, featureLayer.Selection.OrderBy(i => i).ToArray());
+            Assert.Equal(new[] { "north", "west" }, TestApp.Ui(f => grid.SelectedRows.Cast<DataGridViewRow>().Select(r => (string)r.Cells["name"].Value).OrderBy(n => n).ToArray()));
             Assert.Equal("Selected 2 of 3 records.", status());
 
             TestApp.Ui(f => item("Invert Selection").PerformClick());

@@ -65,6 +65,57 @@ namespace RenteTix.Tests
         }
 
         /// <summary>
+        /// A file geodatabase with a curved multipolygon beside a feature without geometry
+        /// ("lakes"), a two-part line ("pipes"), a multipoint ("sites") and, without projection,
+        /// an empty layer ("empty").
+        /// </summary>
+        public static string MultiPartGeodatabase(string folder)
+        {
+            var gdb = Path.Combine(folder, "parts.gdb");
+            var layers = new[]
+            {
+                new[] { "lakes", "MULTISURFACE", "\"MULTISURFACE(CURVEPOLYGON(CIRCULARSTRING(0 0,1 1,2 0,1 -1,0 0)),((10 10,10 12,12 12,12 10,10 10)))\"\n2," },
+                new[] { "pipes", "MULTILINESTRING", "\"MULTILINESTRING((0 0,10 0),(20 0,30 0))\"" },
+                new[] { "sites", "MULTIPOINT", "\"MULTIPOINT((1 1),(2 2))\"" },
+                new[] { "empty", "POINT", null },
+            };
+            foreach (var layer in layers)
+            {
+                var csv = Path.Combine(folder, layer[0] + ".csv");
+                File.WriteAllText(csv, "id,WKT\n" + (layer[2] == null ? "" : "1," + layer[2] + "\n"));
+                TestApp.Gdal("ogr2ogr", "-f OpenFileGDB " + (Directory.Exists(gdb) ? "-update " : "") + (layer[2] == null ? "" : "-a_srs EPSG:32633 ")
+                    + "-nlt " + layer[1] + " -nln " + layer[0] + " \"" + gdb + "\" \"" + csv + "\"");
+            }
+            return gdb;
+        }
+
+        /// <summary>
+        /// Three wells as in Points, with a height left empty at the first and a depth empty at all.
+        /// </summary>
+        public static string PointsWithEmptyCells(string folder)
+        {
+            var csv = Path.Combine(folder, "gaps.csv");
+            File.WriteAllText(csv, "x,y,height,depth\n1000,2000,,\n3000,2000,10,\n1000,5000,20,\n");
+            File.WriteAllText(Path.ChangeExtension(csv, ".csvt"), "Real,Real,Real,Real\n");
+            var shp = Path.Combine(folder, "gaps.shp");
+            TestApp.Gdal("ogr2ogr", "-f \"ESRI Shapefile\" -a_srs EPSG:32633 -oo X_POSSIBLE_NAMES=x -oo Y_POSSIBLE_NAMES=y \"" + shp + "\" \"" + csv + "\"");
+            return shp;
+        }
+
+        /// <summary>
+        /// Points with ids 0 to count - 1 in a row.
+        /// </summary>
+        public static string ManyPoints(string folder, int count)
+        {
+            var csv = Path.Combine(folder, "many.csv");
+            File.WriteAllLines(csv, new[] { "x,y,id" }.Concat(Enumerable.Range(0, count).Select(i => i + ",0," + i)));
+            File.WriteAllText(Path.ChangeExtension(csv, ".csvt"), "Real,Real,Integer\n");
+            var shp = Path.Combine(folder, "many.shp");
+            TestApp.Gdal("ogr2ogr", "-f \"ESRI Shapefile\" -oo X_POSSIBLE_NAMES=x -oo Y_POSSIBLE_NAMES=y \"" + shp + "\" \"" + csv + "\"");
+            return shp;
+        }
+
+        /// <summary>
         /// A file geodatabase with one line layer large enough that a cancel lands while it loads.
         /// </summary>
         public static string LargeGeodatabase(string folder)

@@ -58,20 +58,18 @@ namespace RenteTix.DotSpatialX
 
         public static IEnumerable<Range> Classify(DataTable table, string field, int classes)
         {
-            // Null cells count as 0 and so can widen the range down or up to zero. An empty table
-            // leaves min above max.
+            // Null cells are passed over. A table with no values gives one class at 0.
             double min = Double.MaxValue, max = Double.MinValue;
             int index = table.Columns.IndexOf(field);
             foreach (DataRow row in table.Rows)
             {
-                double v = 0;
-                if (!row.IsNull(index))
-                {
-                    v = Convert.ToDouble(row[index]);
-                }
+                if (row.IsNull(index))
+                    continue;
+                double v = Convert.ToDouble(row[index]);
                 if (min > v) min = v;
                 if (max < v) max = v;
             }
+            if (min > max) min = max = 0;
             return Classify(min, max, classes);
         }
 

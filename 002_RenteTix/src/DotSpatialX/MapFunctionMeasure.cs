@@ -56,8 +56,8 @@ namespace RenteTix.DotSpatialX
         }
 
         /// <summary>
-        /// Ends a measure. A result too short to measure is dropped, and the list is then cleared
-        /// anyway, so the reported text goes back to empty.
+        /// Ends a measure. A result too short to measure is dropped; a finished one stays on the
+        /// map and in the report until the next click starts a new one.
         /// </summary>
         private void EndFunction()
         {
@@ -68,7 +68,8 @@ namespace RenteTix.DotSpatialX
             // end does not point at a stale location.
             if (Coordinates.Any()) CurrentMouseGeoPosition = Coordinates.Last();
 
-            Clear();
+            DoReportMeasure();
+            Map.Invalidate();
         }
 
         private void map_MouseLeave(object sender, EventArgs e)

@@ -52,6 +52,8 @@ namespace RenteTix.DotSpatialX
             {
                 coordinates.Add(CurrentMouseGeoPosition);
             }
+            // SignedArea takes a closed ring, so the first vertex is repeated at the end.
+            coordinates.Add(coordinates.First());
 
             var value = Math.Abs(CgAlgorithms.SignedArea(coordinates));
 
@@ -122,7 +124,7 @@ namespace RenteTix.DotSpatialX
                     {
                         e.Graphics.DrawPath(pen, path);
 
-                        using (Brush brush = new SolidBrush(OutlineColor))
+                        using (Brush brush = new SolidBrush(FillColor))
                         {
                             e.Graphics.FillPath(brush, path);
                         }

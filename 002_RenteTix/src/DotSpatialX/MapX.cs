@@ -106,7 +106,8 @@ namespace RenteTix.DotSpatialX
                 // Restored after the left-button release reaches pan mode, so the pan ends before
                 // the old function comes back.
                 FunctionMode = currentMode;
-                ActiveMapFunction = currentFunction;
+                // Setting a function clears the mode, so a built-in mode with no function stays.
+                if (currentFunction != null) ActiveMapFunction = currentFunction;
                 var sfun = currentFunction as IStateful;
                 if (null != sfun) sfun.SaveState(false);
             }

@@ -173,11 +173,12 @@ namespace RenteTix.DotSpatialX
 
             SuspendSelectionChanged = true;
 
-            // Sync the selection from layer
+            // Sync the selection from layer; grid row i shows the feature its bound row maps to,
+            // which differs from i once the grid is sorted.
             this.dataGridView.ClearSelection();
-            for (int i = 0; i < featuresCount; i++)
+            for (int i = 0; i < dataGridView.Rows.Count; i++)
             {
-                if (Layer.DrawnStates[i].Selected)
+                if (Layer.DrawnStates[allDataFeatureIndexMap[((DataRowView)dataGridView.Rows[i].DataBoundItem).Row]].Selected)
                 {
                     this.dataGridView.Rows[i].Selected = true;
                     if (firstRowSelectedIndex == -1)
@@ -276,6 +277,7 @@ namespace RenteTix.DotSpatialX
             queryDialog.ShowDialog(this);
             // Removed once the modal dialog closes, so reopening it does not stack handlers.
             queryDialog.ChangesApplied -= new EventHandler<FilterEventArgs>(QueryDialog_ChangesApplied);
+            queryDialog.Dispose();
         }
 
         private void QueryDialog_ChangesApplied(object sender, EventArgs e)
@@ -298,9 +300,9 @@ namespace RenteTix.DotSpatialX
 
                     // the layer was selected again, so have to reload attribute table
                     tmp = InShowSelectedOnly;
-                    // GetSelectionFromLayer treats grid row i as feature i, which only holds while
-                    // allData is bound. The selected-only view is then rebuilt from the new layer
-                    // selection.
+                    // GetSelectionFromLayer maps grid rows to features through allData's rows, so
+                    // allData must be bound. The selected-only view is then rebuilt from the new
+                    // layer selection.
                     if (InShowSelectedOnly) ShowAllData();
                     
                     GetSelectionFromLayer();
@@ -368,9 +370,9 @@ namespace RenteTix.DotSpatialX
                     if (firstRowSelectedIndex == -1) 
                         firstRowSelectedIndex = i;
 
-                    // Grid row i is used as feature index i, relying on allData being bound after
-                    // the switch above.
-                    selection.Add(i);
+                    // The feature is the one the grid row's bound row maps to, as the grid may be
+                    // sorted; allData is bound after the switch above.
+                    selection.Add(allDataFeatureIndexMap[((DataRowView)dataGridView.Rows[i].DataBoundItem).Row]);
                 }
             }
 

@@ -123,9 +123,8 @@ namespace RenteTix.Workplace
                 sb.Append(layer.ToString());
                 sb.Append("*");
             }
-            // Removes the trailing '*'; with no layers it removes the opening quote instead,
-            // giving a single quote character.
-            sb.Remove(sb.Length - 1, 1);
+            // Removes the trailing '*'; with no layers there is none, and the result is "".
+            if (layers.Count > 0) sb.Remove(sb.Length - 1, 1);
             sb.Append("\"");
             return sb.ToString();
         }
@@ -145,9 +144,8 @@ namespace RenteTix.Workplace
             using (var reader = new StreamReader(stream))
             {                
                 var header = reader.ReadLine();
-                // With an empty stream, ReadLine returns null and this line throws
-                // NullReferenceException instead of FormatException.
-                if (!header.Equals("RenteTix Project", StringComparison.InvariantCulture)) throw new FormatException("Invalid project file!");
+                // With an empty stream, ReadLine returns null, which is no header either.
+                if (header == null || !header.Equals("RenteTix Project", StringComparison.InvariantCulture)) throw new FormatException("Invalid project file!");
                 var version = reader.ReadLine();
                 switch (version)
                 {

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -32,11 +31,12 @@ namespace DotSpatial.Symbology
         public bool MaxIsInclusive { get; set; }
 
         /// <summary>
-        /// A DataTable filter over the field text as given, e.g. "[val] >= 2.5 AND [val] &lt;= 7".
+        /// A filter over the field text as given, with the numbers in the current culture, e.g.
+        /// "[val] >= 2.5 AND [val] &lt;= 7".
         /// </summary>
         public string ToExpression(string field)
         {
-            return string.Format(CultureInfo.InvariantCulture, "{0} >= {1} AND {0} {2} {3}",
+            return string.Format("{0} >= {1} AND {0} {2} {3}",
                 field, Minimum, MaxIsInclusive ? "<=" : "<", Maximum);
         }
 

@@ -216,17 +216,17 @@ namespace DotSpatial.Topology.Algorithm
     public static class CgAlgorithms
     {
         /// <summary>
-        /// The shoelace formula over the ring, closed from the last vertex back to the first;
-        /// positive for a clockwise ring.
+        /// The shoelace formula over a closed ring, whose last vertex repeats the first; positive
+        /// for a clockwise ring.
         /// </summary>
         public static double SignedArea(IList<Coordinate> ring)
         {
             if (ring.Count < 3) return 0;
             double sum = 0;
-            for (int i = 0; i < ring.Count; i++)
+            for (int i = 0; i < ring.Count - 1; i++)
             {
                 var a = ring[i];
-                var b = ring[(i + 1) % ring.Count];
+                var b = ring[i + 1];
                 sum += a.X * b.Y - b.X * a.Y;
             }
             return -sum / 2.0;

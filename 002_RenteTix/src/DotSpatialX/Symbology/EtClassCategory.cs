@@ -26,10 +26,10 @@ namespace RenteTix.DotSpatialX.Symbology
             // The upper bound is inclusive, so a value equal to Max falls in this class.
             cat.Range.MaxIsInclusive = true;
             var x = cat.Range.ToExpression("[" + Field + "]");
-            // The filter expression needs an invariant number format. The culture's decimal
-            // separator becomes "." and group separators are removed.
-            cat.FilterExpression = x.Replace(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator, ".")
-            .Replace(CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator, "");
+            // The filter expression needs an invariant number format. Group separators are removed
+            // first, then the culture's decimal separator becomes ".".
+            cat.FilterExpression = x.Replace(CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator, "")
+            .Replace(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator, ".");
             ((LegendItem) cat).LegendText = cat.Range.ToString();
         }
 

@@ -81,25 +81,20 @@ namespace RenteTix.DotSpatialX.Symbology
             cat.Field = split[2];
 
             object val;
+            // The value is the rest of the line, so a '|' in it is kept.
+            string text = string.Join("|", split, 3, split.Length - 3);
 
-            // Double is tried first, so any numeric text comes back as a double. The text is kept
-            // as a string only when the double parse fails.
+            // Only the five-decimal text that SaveToString writes for a double comes back as a
+            // double. Any other text, an int's too, is kept as saved; quoted in the filter, it
+            // matches an integer field and a text field alike.
             double dblval;
-            if (!Double.TryParse(split[3], out dblval))
+            if (Double.TryParse(text, out dblval) && dblval.ToString("0.00000") == text)
             {
-                int intval;
-                if (!Int32.TryParse(split[3], out intval))
-                {
-                    val = split[3];
-                }
-                else
-                {
-                    val = intval;
-                }
+                val = dblval;
             }
             else
             {
-                val = dblval;
+                val = text;
             }
 
             cat.Value = val;

@@ -180,9 +180,9 @@ namespace RenteTix.DotSpatialX.Symbology.UI
         private void InitClasses()
         {
             // The designer sets the spinner's Minimum to 1 and leaves Maximum at the default 100;
-            // NumericUpDown throws for a Value outside that range, so the category count must be
-            // between 1 and 100.
-            nudClasses.Value = symbology.Categories.Count;
+            // NumericUpDown throws for a Value outside that range, so a larger category count, as
+            // unique values may have, shows as 100.
+            nudClasses.Value = Math.Min(symbology.Categories.Count, nudClasses.Maximum);
         }
 
         /// <summary>
@@ -480,6 +480,7 @@ namespace RenteTix.DotSpatialX.Symbology.UI
                     // The dialog edits a copy, so cancelling leaves the category's symbolizer as
                     // it was.
                     object edit = ((ICloneable)category.Symbolizer).Clone();
+                    var before = category.Symbolizer;
                     if (mapFeatureLayer is MapPointLayer)
                     {
                         DetailedPointSymbolDialog dlgPointSymbol = new DetailedPointSymbolDialog(edit as IPointSymbolizer);
@@ -487,6 +488,7 @@ namespace RenteTix.DotSpatialX.Symbology.UI
                         {
                             category.Symbolizer = dlgPointSymbol.Symbolizer as FeatureSymbolizer;
                         }
+                        dlgPointSymbol.Dispose();
                     }
                     if (mapFeatureLayer is MapLineLayer)
                     {
@@ -495,6 +497,7 @@ namespace RenteTix.DotSpatialX.Symbology.UI
                         {
                             category.Symbolizer = dlgLineSymbol.Symbolizer as FeatureSymbolizer;
                         }
+                        dlgLineSymbol.Dispose();
                     }
                     if (mapFeatureLayer is MapPolygonLayer)
                     {
@@ -503,9 +506,11 @@ namespace RenteTix.DotSpatialX.Symbology.UI
                         {
                             category.Symbolizer = dlgPolygonSymbol.Symbolizer as FeatureSymbolizer;
                         }
+                        dlgPolygonSymbol.Dispose();
                     }
                     GenerateLegend();
-                    Modified = true;
+                    // A cancelled dialog leaves the symbolizer, and Modified, as they were.
+                    if (category.Symbolizer != before) Modified = true;
                 }
             }
         }
