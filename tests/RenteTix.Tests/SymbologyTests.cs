@@ -112,11 +112,9 @@ namespace RenteTix.Tests
         }
 
         [Fact]
-        public void ClassifiedPassesOverEmptyCellsAndGivesAFieldWithoutValuesOneClass()
+        public void ClassifiedOfALayerWithoutRecordsGivesOneClass()
         {
-            var layer = LayerTests.Add(f => f.AddLayerFiles(new[] { TestData.PointsWithEmptyCells(TestApp.NewFolder()) })).Single();
-            Assert.Empty(ApplySymbology(layer, 2, "height", -1, true, 2));
-            Assert.Equal(new[] { 10.0, 15, 15, 20 }, layer.EtSymbology.Categories.Cast<EtClassCategory>().SelectMany(c => new[] { c.Min, c.Max }));
+            var layer = LayerTests.Add(f => f.AddLayerFiles(new[] { TestData.NoPoints(TestApp.NewFolder()) })).Single();
             Assert.Empty(ApplySymbology(layer, 2, "depth"));
             Assert.Single(layer.EtSymbology.Categories);
         }

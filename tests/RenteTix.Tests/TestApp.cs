@@ -92,7 +92,12 @@ namespace RenteTix.Tests
                         else if (f is TDialog)
                         {
                             handled.Add(f);
-                            f.BeginInvoke(new Action(() => answer((TDialog)f)));
+                            f.BeginInvoke(new Action(() =>
+                            {
+                                // An error the dialog raises is returned as a message, and the dialog closed.
+                                try { answer((TDialog)f); }
+                                catch (Exception e) { lock (messages) messages.Add(e.Message); f.Close(); }
+                            }));
                         }
                     }
                     Thread.Sleep(50);

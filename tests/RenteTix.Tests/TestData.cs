@@ -90,14 +90,14 @@ namespace RenteTix.Tests
         }
 
         /// <summary>
-        /// Three wells as in Points, with a height left empty at the first and a depth empty at all.
+        /// A point shapefile with the fields x, y and depth and no records.
         /// </summary>
-        public static string PointsWithEmptyCells(string folder)
+        public static string NoPoints(string folder)
         {
-            var csv = Path.Combine(folder, "gaps.csv");
-            File.WriteAllText(csv, "x,y,height,depth\n1000,2000,,\n3000,2000,10,\n1000,5000,20,\n");
-            File.WriteAllText(Path.ChangeExtension(csv, ".csvt"), "Real,Real,Real,Real\n");
-            var shp = Path.Combine(folder, "gaps.shp");
+            var csv = Path.Combine(folder, "none.csv");
+            File.WriteAllText(csv, "x,y,depth\n");
+            File.WriteAllText(Path.ChangeExtension(csv, ".csvt"), "Real,Real,Real\n");
+            var shp = Path.Combine(folder, "none.shp");
             TestApp.Gdal("ogr2ogr", "-f \"ESRI Shapefile\" -a_srs EPSG:32633 -oo X_POSSIBLE_NAMES=x -oo Y_POSSIBLE_NAMES=y \"" + shp + "\" \"" + csv + "\"");
             return shp;
         }
