@@ -236,11 +236,11 @@ namespace RenteTix
             if (ogrGeometry.HasCurveGeometry(0) == 1)
                 ogrGeometry = ogrGeometry.GetLinearGeometry(2.0, null);
             var geoType = ogrGeometry.GetGeometryType();
-            if (geoType == wkbGeometryType.wkbPolygon || geoType == wkbGeometryType.wkbPolygon25D || geoType == wkbGeometryType.wkbPolygonM || geoType == wkbGeometryType.wkbPolygonZM || ogrGeometry.HasCurveGeometry(0) == 1)
+            if (geoType == wkbGeometryType.wkbPolygon || geoType == wkbGeometryType.wkbPolygon25D || geoType == wkbGeometryType.wkbPolygonM || geoType == wkbGeometryType.wkbPolygonZM)
             {
                 return GetPolygonFromGeo(ogrGeometry);
             }
-            else if (geoType == wkbGeometryType.wkbMultiPolygon || geoType == wkbGeometryType.wkbMultiPolygon25D || geoType == wkbGeometryType.wkbMultiPolygonM || geoType == wkbGeometryType.wkbMultiPolygonZM || ogrGeometry.HasCurveGeometry(0) == 1)
+            else if (geoType == wkbGeometryType.wkbMultiPolygon || geoType == wkbGeometryType.wkbMultiPolygon25D || geoType == wkbGeometryType.wkbMultiPolygonM || geoType == wkbGeometryType.wkbMultiPolygonZM)
             {
                 var count = ogrGeometry.GetGeometryCount();
                 var polys = new Polygon[count];

@@ -114,8 +114,8 @@ namespace RenteTix.Tests
         [Fact]
         public void ClassifiedOfALayerWithoutRecordsGivesOneClass()
         {
-            var layer = LayerTests.Add(f => f.AddLayerFiles(new[] { TestData.NoPoints(TestApp.NewFolder()) })).Single();
-            Assert.Empty(ApplySymbology(layer, 2, "depth"));
+            var layer = LayerTests.Add(f => f.AddLayerFiles(new[] { TestData.ManyPoints(TestApp.NewFolder(), 0) })).Single();
+            Assert.Empty(ApplySymbology(layer, 2, "id"));
             Assert.Single(layer.EtSymbology.Categories);
         }
 

@@ -90,19 +90,6 @@ namespace RenteTix.Tests
         }
 
         /// <summary>
-        /// A point shapefile with the fields x, y and depth and no records.
-        /// </summary>
-        public static string NoPoints(string folder)
-        {
-            var csv = Path.Combine(folder, "none.csv");
-            File.WriteAllText(csv, "x,y,depth\n");
-            File.WriteAllText(Path.ChangeExtension(csv, ".csvt"), "Real,Real,Real\n");
-            var shp = Path.Combine(folder, "none.shp");
-            TestApp.Gdal("ogr2ogr", "-f \"ESRI Shapefile\" -a_srs EPSG:32633 -oo X_POSSIBLE_NAMES=x -oo Y_POSSIBLE_NAMES=y \"" + shp + "\" \"" + csv + "\"");
-            return shp;
-        }
-
-        /// <summary>
         /// Points with ids 0 to count - 1 in a row.
         /// </summary>
         public static string ManyPoints(string folder, int count)

@@ -67,9 +67,7 @@ namespace RenteTix.DotSpatialX
             // Keeps the mouse position at the final vertex, so a distance report made after the
             // end does not point at a stale location.
             if (Coordinates.Any()) CurrentMouseGeoPosition = Coordinates.Last();
-
-            DoReportMeasure();
-            Map.Invalidate();
+            // The mouse-up that ends every right or double click reports and redraws.
         }
 
         private void map_MouseLeave(object sender, EventArgs e)
