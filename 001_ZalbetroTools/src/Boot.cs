@@ -72,8 +72,7 @@ namespace Zalbetro.Tools
 
             AddFolderToEnvironmentPath(path);
 
-            string filegdbApiPath = path + "\\" + DefaultGdalPluginsFolder;
-            AddFolderToEnvironmentPath(filegdbApiPath);
+            AddFolderToEnvironmentPath(path + "\\" + DefaultGdalPluginsFolder);
 
             // Add Net folder
             AddFolderToEnvironmentPath(path + "\\" + DefaultGdalNetFolder);

@@ -32,7 +32,7 @@ namespace RenteTix
             WaitForm waitForm = new WaitForm();
             // The task is never referenced after this line; creating it is enough for the wait
             // form to run it.
-            var task = new CancellableGenericTask(waitForm, workName, workToDo);
+            new CancellableGenericTask(waitForm, workName, workToDo);
 
             return waitForm.ShowDialog() == DialogResult.OK;            
         }

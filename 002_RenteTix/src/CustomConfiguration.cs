@@ -31,8 +31,7 @@ namespace RenteTix
         {
             get
             {
-                var x = Path + "ColorRamps.config";
-                return x;
+                return Path + "ColorRamps.config";
             }
         }
 

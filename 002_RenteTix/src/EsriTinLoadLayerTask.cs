@@ -46,8 +46,8 @@ namespace RenteTix
         {
             var layer = new TinFeatureSet();
             layer.Name = this.GeoFileItem.LayerName;
-            var dt = new DataColumn("Height", typeof(double));
-            layer.DataTable.Columns.Add(dt);
+            var heightColumn = new DataColumn("Height", typeof(double));
+            layer.DataTable.Columns.Add(heightColumn);
             var tin = new clsTinRead.clsTinRead();
             if (!tin.readTin(GeoFileItem.FullFileName))
             {

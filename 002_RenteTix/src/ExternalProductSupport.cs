@@ -85,9 +85,7 @@ namespace RenteTix
             if (string.IsNullOrEmpty(installPath)) return null;
             if (installPath.Last() != '\\') installPath = installPath + @"\";
 
-            var result = installPath + productData.Executable;
-
-            return result;
+            return installPath + productData.Executable;
         }
 
     }

@@ -9,10 +9,10 @@ namespace RenteTix
     {
         public static string LogToFile(Exception e)
         {
-            var exePath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+            var logPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             // The log sits in the Documents folder and is named after the executable, e.g.
             // "MapViewer.log".
-            exePath = exePath + @"\" + Path.GetFileNameWithoutExtension(Application.ExecutablePath) + ".log";
+            logPath = logPath + @"\" + Path.GetFileNameWithoutExtension(Application.ExecutablePath) + ".log";
 
             var log = new StringBuilder();
 
@@ -28,9 +28,9 @@ namespace RenteTix
 
             // Appends, creating the file if absent; each entry ends with blank lines to separate
             // it from the next.
-            File.AppendAllText(exePath, log.ToString());
+            File.AppendAllText(logPath, log.ToString());
 
-            return exePath;
+            return logPath;
         }
     }
 }

@@ -254,7 +254,7 @@ namespace RenteTix
             try
             {
                 using (var stream = File.OpenRead(fileName))
-                    contents = RenteTix.Workplace.Workplace.Load(stream);
+                    contents = Workplace.Workplace.Load(stream);
             }
             catch (Exception ex)
             {

@@ -222,8 +222,7 @@ namespace RenteTix
             {
                 inner[i - 1] = new LinearRing(GetGeoCoordinates(geo.GetGeometryRef(i)));
             }
-            var res = new Polygon(outer, inner);
-            return res;
+            return new Polygon(outer, inner);
         }
 
         static private IBasicGeometry ReadPolygonFeature(Feature sourceFeature, FeatureSet featureSet, ReaderOptions options)
@@ -276,8 +275,7 @@ namespace RenteTix
                 return new MultiLineString(lines);
             }
             IEnumerable<Coordinate> coords = GetGeoCoordinates(geo);
-            IBasicGeometry result = new LineString(coords);
-            return result;
+            return new LineString(coords);
         }
 
         static private IBasicGeometry ReadPointFeature(Feature sourceFeature, FeatureSet featureSet, ReaderOptions options)
@@ -289,8 +287,7 @@ namespace RenteTix
             var coords = new List<Coordinate>(GetGeoCoordinates(geo));
             for (int i = 0; i < geo.GetGeometryCount(); i++)
                 coords.AddRange(GetGeoCoordinates(geo.GetGeometryRef(i)));
-            IBasicGeometry result = new MultiPoint(coords);
-            return result;
+            return new MultiPoint(coords);
         }
 
         /// <summary>

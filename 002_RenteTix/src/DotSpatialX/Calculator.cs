@@ -23,8 +23,8 @@ namespace RenteTix.DotSpatialX
                 {
                     // Mean latitude of the two points, so at 60 degrees longitude differences
                     // count half.
-                    double degreeX = (c2.Y + c1.Y) / 2;
-                    double cos = Math.Cos(degreeX * Math.PI / 180.0);
+                    double meanLatitude = (c2.Y + c1.Y) / 2;
+                    double cos = Math.Cos(meanLatitude * Math.PI / 180.0);
                     diffX *= cos;
                     dist = Math.Sqrt(diffX * diffX + diffY * diffY);
                     dist *= 111319.5;

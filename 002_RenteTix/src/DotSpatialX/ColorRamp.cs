@@ -130,7 +130,7 @@ namespace RenteTix.DotSpatialX
             for (int i = 0; i < steps; i++)
             {
                 // percent value to apply the current step to each property
-                double stepPer = ((double)i) / (double)(steps - 1);
+                double stepPer = (double)i / (steps - 1);
                 double oneMin = 1 - stepPer;
                 // add a portion of the color based on the current step percent
                 double a = oneMin * one.A + stepPer * two.A;

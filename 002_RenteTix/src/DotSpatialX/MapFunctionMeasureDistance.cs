@@ -38,9 +38,8 @@ namespace RenteTix.DotSpatialX
                 // last vertex, so it then adds zero.
                 var current = Calculator.Distance(Coordinates.Last(), CurrentMouseGeoPosition, Map.Projection);
                 var total = ComputeLength() + current;
-                var s = string.Format(DistanceTemplate,
+                return string.Format(DistanceTemplate,
                     current, total);
-                return s;
             }
             
             return string.Empty;

@@ -45,20 +45,18 @@ namespace RenteTix.DotSpatialX
             // it is widened by a tiny fixed margin.
             if (x.Width < 1e-07 || x.Height < 1e-07)
             {
-                var e = new Extent(x.MinX - 1e-07, x.MinY - 1e-07, x.MaxX + 1e-07, x.MaxY + 1e-07);
-                ViewExtents = e;
+                ViewExtents = new Extent(x.MinX - 1e-07, x.MinY - 1e-07, x.MaxX + 1e-07, x.MaxY + 1e-07);
                 return;
             }
 
             var width = x.Width;
             var height = x.Height;
-            var num1 = Math.Abs(width < height ? width : height);
+            var shorterSide = Math.Abs(width < height ? width : height);
 
             // Pads each side by 5% of the shorter side. For example, a 100×40 extent gets 2 on
             // every side and becomes 104×44.
-            var len = num1 * ZoomToLayerPadFactor;
-            var e2 = new Extent(x.MinX - len, x.MinY - len, x.MaxX + len, x.MaxY + len);
-            ViewExtents = e2;
+            var len = shorterSide * ZoomToLayerPadFactor;
+            ViewExtents = new Extent(x.MinX - len, x.MinY - len, x.MaxX + len, x.MaxY + len);
         }
 
         public void ZoomToLayer(IMapLayer layer)
@@ -175,9 +173,7 @@ namespace RenteTix.DotSpatialX
             var mapScreenWidthInMeter = Convert.ToDouble(MapFrame.BufferImage.Width) / MapFrame.BufferImage.HorizontalResolution / 39.3700787401575;
             // Scale denominator: ground metres per metre of screen. It is 0 when there is no
             // projection.
-            var mapScale = widthInMeters / mapScreenWidthInMeter;
-
-            return mapScale;
+            return widthInMeters / mapScreenWidthInMeter;
         }
 
 

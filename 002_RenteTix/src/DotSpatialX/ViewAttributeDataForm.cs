@@ -35,7 +35,7 @@ namespace RenteTix.DotSpatialX
         private bool SuspendSelectionChanged;
         #endregion
 
-        #region Constructos and destructors
+        #region Constructors and destructors
 
         public ViewAttributeDataForm(FeatureLayer featureLayer)
         {
@@ -168,7 +168,7 @@ namespace RenteTix.DotSpatialX
         private void GetSelectionFromLayer()
         {
             // Saved and restored so a caller that already set the flag keeps it set.
-            bool tmp = SuspendSelectionChanged;
+            bool wasSuspended = SuspendSelectionChanged;
             int firstRowSelectedIndex = -1;
 
             SuspendSelectionChanged = true;
@@ -193,7 +193,7 @@ namespace RenteTix.DotSpatialX
                 this.dataGridView.FirstDisplayedScrollingRowIndex = firstRowSelectedIndex;
             }
 
-            SuspendSelectionChanged = tmp;
+            SuspendSelectionChanged = wasSuspended;
         }
 
         private void ShowSelectedOnly()
@@ -202,7 +202,6 @@ namespace RenteTix.DotSpatialX
             this.selectedData.Clear();
             this.selectedDataFeatureIndexMap.Clear();
 
-            int count = 0;
             for (int i = 0; i < featuresCount; i++)
             {
                 // if the recoud are selected
@@ -219,8 +218,6 @@ namespace RenteTix.DotSpatialX
 
                     // The copy is a new row, so it needs its own entry back to feature index i.
                     selectedDataFeatureIndexMap.Add(dataRow, i);
-
-                    count++;
                 }
             }
 
@@ -296,10 +293,10 @@ namespace RenteTix.DotSpatialX
 
                     // store current mode and restore it once completed, because it will be discarded
                     // below
-                    bool tmp;
+                    bool wasShowingSelectedOnly;
 
                     // the layer was selected again, so have to reload attribute table
-                    tmp = InShowSelectedOnly;
+                    wasShowingSelectedOnly = InShowSelectedOnly;
                     // GetSelectionFromLayer maps grid rows to features through allData's rows, so
                     // allData must be bound. The selected-only view is then rebuilt from the new
                     // layer selection.
@@ -307,7 +304,7 @@ namespace RenteTix.DotSpatialX
                     
                     GetSelectionFromLayer();
 
-                    if (tmp)
+                    if (wasShowingSelectedOnly)
                         ShowSelectedOnly();
 
                     UpdateCountStatus();

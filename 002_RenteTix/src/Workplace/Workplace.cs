@@ -237,7 +237,7 @@ namespace RenteTix.Workplace
         {
             DotSpatial.Serialization.XmlDeserializer xmlDeserializer = new DotSpatial.Serialization.XmlDeserializer();
             
-            var countLine = reader.ReadLine();
+            reader.ReadLine();
             // Skips the "Layers:" label read above and parses the count; a non-number throws
             // FormatException.
             var layerCount = int.Parse(reader.ReadLine());

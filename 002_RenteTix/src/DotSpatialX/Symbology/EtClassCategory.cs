@@ -25,12 +25,11 @@ namespace RenteTix.DotSpatialX.Symbology
             cat.Maximum = Max;
             // The upper bound is inclusive, so a value equal to Max falls in this class.
             cat.Range.MaxIsInclusive = true;
-            var x = cat.Range.ToExpression("[" + Field + "]");
             // The filter expression needs an invariant number format. Group separators are removed
             // first, then the culture's decimal separator becomes ".".
-            cat.FilterExpression = x.Replace(CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator, "")
+            cat.FilterExpression = cat.Range.ToExpression("[" + Field + "]").Replace(CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator, "")
             .Replace(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator, ".");
-            ((LegendItem) cat).LegendText = cat.Range.ToString();
+            cat.LegendText = cat.Range.ToString();
         }
 
         public override string SaveToString()
@@ -46,15 +45,13 @@ namespace RenteTix.DotSpatialX.Symbology
             // The field name must not contain '|', or the split indexes shift.
             string[] split = s.Split('|');
 
-            var c = new EtClassCategory()
+            return new EtClassCategory()
                 {
                     Color = Color.FromArgb(int.Parse(split[1])),
                     Field = split[2],
                     Min = double.Parse(split[3]),
                     Max = double.Parse(split[4])
                 };
-
-            return c;
         }
     }
 }

@@ -21,12 +21,10 @@ namespace RenteTix.DotSpatialX.Symbology
         {
             string[] split = s.Split('|');
 
-            var c = new EtSingleCategory()
+            return new EtSingleCategory()
             {
                 Color = Color.FromArgb(int.Parse(split[1]))
             };
-
-            return c;
         }
     }
 }

@@ -47,8 +47,7 @@ namespace RenteTix.DotSpatialX.Symbology
         {
             foreach (EtCategory cat in categories)
             {
-                var st = new PointSymbolizer(cat.Color, PointShape.Rectangle, 5);
-                cat.Symbolizer = st;
+                cat.Symbolizer = new PointSymbolizer(cat.Color, PointShape.Rectangle, 5);
             }
         }
 
@@ -56,8 +55,7 @@ namespace RenteTix.DotSpatialX.Symbology
         {
             foreach (EtCategory cat in categories)
             {
-                var st = new LineSymbolizer(cat.Color, 1);
-                cat.Symbolizer = st;
+                cat.Symbolizer = new LineSymbolizer(cat.Color, 1);
             }
         }
 
@@ -65,8 +63,7 @@ namespace RenteTix.DotSpatialX.Symbology
         {
             foreach (EtCategory cat in categories)
             {
-                var st = new PolygonSymbolizer(cat.Color, cat.Color.Darker(0.1f), 0.5);
-                cat.Symbolizer = st;
+                cat.Symbolizer = new PolygonSymbolizer(cat.Color, cat.Color.Darker(0.1f), 0.5);
             }
         }
 
@@ -74,8 +71,7 @@ namespace RenteTix.DotSpatialX.Symbology
         {
             foreach (EtCategory cat in categories)
             {
-                var st = new PolygonSymbolizer(cat.Color);
-                cat.Symbolizer = st;
+                cat.Symbolizer = new PolygonSymbolizer(cat.Color);
             }
         }
 

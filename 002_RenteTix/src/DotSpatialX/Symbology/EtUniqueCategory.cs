@@ -27,8 +27,6 @@ namespace RenteTix.DotSpatialX.Symbology
         /// </summary>
         public string GetFilterExpression()
         {
-            string filter;
-
             string val = Value.ToString();
 
             if (Value is double || Value is float)
@@ -37,9 +35,7 @@ namespace RenteTix.DotSpatialX.Symbology
             if (!(Value is int))
                 val = "'" + val.Replace("'", "''") + "'";
 
-            filter = String.Format("{0} = {1}", Field, val);
-
-            return filter;
+            return String.Format("{0} = {1}", Field, val);
         }
 
 
@@ -61,12 +57,10 @@ namespace RenteTix.DotSpatialX.Symbology
             if (Value is double || Value is float)
                 val = Convert.ToDouble(Value).ToString("0.00000");
 
-            string s = "Unique" + "|"
-                       + Color.ToArgb().ToString() + "|"
-                       + Field + "|"
-                       + val;
-
-            return s;
+            return "Unique" + "|"
+                   + Color.ToArgb().ToString() + "|"
+                   + Field + "|"
+                   + val;
         }
 
         /// <summary>
