@@ -1,5 +1,3 @@
-using Zalbetro.ShapeFile;
-
 namespace Zalbetro.ShapeFile{
 	/// <summary>
 	/// Numeric values are stored as integers in the file, so they must not be renumbered.

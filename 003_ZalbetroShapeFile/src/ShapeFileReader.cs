@@ -45,8 +45,6 @@ namespace Zalbetro.ShapeFile
             fileNameDBF = path + ".DBF";
 
             FileStream fs = new FileStream(fileNameSHP, FileMode.Open, FileAccess.Read);
-            BufferedStream bs = new BufferedStream(fs);
-            // Reads from fs directly; bs is never used.
             this.fileReader = new BinaryReader(fs);
             //read header
             try
@@ -114,10 +112,10 @@ namespace Zalbetro.ShapeFile
         /// result.
         /// </summary>
         private RecordHeader ReadRecordHeader() {
-            RecordHeader i = new RecordHeader();
-            i.RecordNumber = ReadInt32BigEn(fileReader);
-            i.RecordLength = ReadInt32BigEn(fileReader);
-            return i;
+            RecordHeader header = new RecordHeader();
+            header.RecordNumber = ReadInt32BigEn(fileReader);
+            header.RecordLength = ReadInt32BigEn(fileReader);
+            return header;
         }
 
         private object ReadNullShape() {

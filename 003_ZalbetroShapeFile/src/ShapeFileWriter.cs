@@ -110,7 +110,7 @@ namespace Zalbetro.ShapeFile
             WriteInt32BigEn(9994);
             for (int i = 0; i < 20; i++) this.binWriter.Write((byte)0x00);
             WriteInt32BigEn(this.totalSize);
-            this.binWriter.Write((Int32)1000);
+            this.binWriter.Write(1000);
             this.binWriter.Write(this.internalShapeType);
             this.binWriter.Write(minX);
             this.binWriter.Write(minY);
@@ -139,7 +139,7 @@ namespace Zalbetro.ShapeFile
                 WriteInt32BigEn(writer, 9994);
                 for (int i = 0; i < 20; i++) writer.Write((byte)0x00);
                 WriteInt32BigEn(writer, filesize);
-                writer.Write((Int32)1000);
+                writer.Write(1000);
                 writer.Write(this.internalShapeType);
                 writer.Write(minX);
                 writer.Write(minY);
