@@ -74,7 +74,6 @@ namespace OSGeo.GDAL
         [DllImport(Native.Lib)] static extern void GDALClose(IntPtr h);
         [DllImport(Native.Lib)] static extern int GDALGetRasterXSize(IntPtr h);
         [DllImport(Native.Lib)] static extern int GDALGetRasterYSize(IntPtr h);
-        [DllImport(Native.Lib)] static extern int GDALGetRasterCount(IntPtr h);
         [DllImport(Native.Lib)] static extern CPLErr GDALGetGeoTransform(IntPtr h, double[] transform);
         [DllImport(Native.Lib)] static extern IntPtr GDALGetProjectionRef(IntPtr h);
         [DllImport(Native.Lib)] static extern IntPtr GDALGetRasterBand(IntPtr h, int n);
@@ -93,7 +92,6 @@ namespace OSGeo.GDAL
 
         public int RasterXSize => GDALGetRasterXSize(handle);
         public int RasterYSize => GDALGetRasterYSize(handle);
-        public int RasterCount => GDALGetRasterCount(handle);
         public void GetGeoTransform(double[] argout) => GDALGetGeoTransform(handle, argout);
         public string GetProjectionRef() => Native.Str(GDALGetProjectionRef(handle));
 

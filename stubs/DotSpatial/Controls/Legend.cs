@@ -50,9 +50,9 @@ namespace DotSpatial.Controls
             foreach (var layer in map.Layers.Reverse())
             {
                 rows.Add(new KeyValuePair<IMapLayer, LegendItem>(layer, null));
-                var feature = layer as FeatureLayer;
-                var raster = layer as MapRasterLayer;
-                Scheme scheme = feature != null ? (Scheme)feature.Scheme : raster != null ? raster.Symbology : null;
+                var featureLayer = layer as FeatureLayer;
+                var rasterLayer = layer as MapRasterLayer;
+                Scheme scheme = featureLayer != null ? (Scheme)featureLayer.Scheme : rasterLayer != null ? rasterLayer.Symbology : null;
                 if (scheme == null) continue;
                 rows.AddRange(scheme.GetLegendItems().Select(item => new KeyValuePair<IMapLayer, LegendItem>(layer, item)));
             }

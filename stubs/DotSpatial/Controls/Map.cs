@@ -304,8 +304,8 @@ namespace DotSpatial.Controls
                 double scale = UnitsPerPixel;
                 foreach (var layer in Layers)
                 {
-                    var raster = layer as MapRasterLayer;
-                    if (raster != null) DrawRaster(g, raster);
+                    var rasterLayer = layer as MapRasterLayer;
+                    if (rasterLayer != null) DrawRaster(g, rasterLayer);
                     var featureLayer = layer as FeatureLayer;
                     if (featureLayer != null) DrawFeatures(g, featureLayer, scale);
                 }

@@ -67,22 +67,22 @@ namespace DotSpatial.Data
             }
         }
 
-        private static int Flat(wkbGeometryType type)
+        private static wkbGeometryType Flat(wkbGeometryType type)
         {
             // Drops the 25D flag and the Z/M/ZM thousands.
-            return ((int)type & 0x7fffffff) % 1000;
+            return (wkbGeometryType)(((int)type & 0x7fffffff) % 1000);
         }
 
         private static FeatureType ToFeatureType(wkbGeometryType type)
         {
             switch (Flat(type))
             {
-                case 1: return FeatureType.Point;
-                case 4: return FeatureType.MultiPoint;
-                case 2:
-                case 5: return FeatureType.Line;
-                case 3:
-                case 6: return FeatureType.Polygon;
+                case wkbGeometryType.wkbPoint: return FeatureType.Point;
+                case wkbGeometryType.wkbMultiPoint: return FeatureType.MultiPoint;
+                case wkbGeometryType.wkbLineString:
+                case wkbGeometryType.wkbMultiLineString: return FeatureType.Line;
+                case wkbGeometryType.wkbPolygon:
+                case wkbGeometryType.wkbMultiPolygon: return FeatureType.Polygon;
                 default: throw new NotSupportedException("Unsupported shape type: " + type);
             }
         }
@@ -133,12 +133,12 @@ namespace DotSpatial.Data
         {
             switch (Flat(g.GetGeometryType()))
             {
-                case 1: return new MultiPoint(Points(g));
-                case 2: return new LineString(Points(g));
-                case 3: return ToPolygon(g);
-                case 4: return new MultiPoint(Children(g).SelectMany(Points));
-                case 5: return new MultiLineString(Children(g).Select(c => new LineString(Points(c))).ToArray());
-                case 6: return new MultiPolygon(Children(g).Select(ToPolygon).ToArray());
+                case wkbGeometryType.wkbPoint: return new MultiPoint(Points(g));
+                case wkbGeometryType.wkbLineString: return new LineString(Points(g));
+                case wkbGeometryType.wkbPolygon: return ToPolygon(g);
+                case wkbGeometryType.wkbMultiPoint: return new MultiPoint(Children(g).SelectMany(Points));
+                case wkbGeometryType.wkbMultiLineString: return new MultiLineString(Children(g).Select(c => new LineString(Points(c))).ToArray());
+                case wkbGeometryType.wkbMultiPolygon: return new MultiPolygon(Children(g).Select(ToPolygon).ToArray());
                 default: throw new NotSupportedException("Unsupported geometry type: " + g.GetGeometryType());
             }
         }

@@ -206,7 +206,7 @@ namespace DotSpatial.Topology
 
         public override IEnumerable<IList<Coordinate>> Parts
         {
-            get { return points.Select(p => (IList<Coordinate>)new List<Coordinate> { p }); }
+            get { return points.Select(p => new List<Coordinate> { p }); }
         }
     }
 }
