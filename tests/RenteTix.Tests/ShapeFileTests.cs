@@ -50,8 +50,8 @@ namespace RenteTix.Tests
             return path;
         }
 
-        private static bool IsSingle(int type) => type % 10 == 1 && type < 31;
-        private static bool HasZ(int type) => type >= 11 && type <= 18 || type == 31;
+        private static bool IsSingle(int type) => type % 10 == 1 && type < (int)ShapeTypes.Multipatch;
+        private static bool HasZ(int type) => type >= 11 && type <= 18 || type == (int)ShapeTypes.Multipatch;
         private static bool HasM(int type) => HasZ(type) || type >= 21;
         private static bool HasParts(int type) => !IsSingle(type) && type % 10 != 8;
 
@@ -62,8 +62,8 @@ namespace RenteTix.Tests
         private static byte[] Record(int type, int r)
         {
             List<object> v = new List<object> { type };
-            int n = type == 0 ? 0 : IsSingle(type) ? 1 : 3;
-            if (!IsSingle(type) && type != 0)
+            int n = type == (int)ShapeTypes.NullShape ? 0 : IsSingle(type) ? 1 : 3;
+            if (!IsSingle(type) && type != (int)ShapeTypes.NullShape)
             {
                 v.AddRange(new object[] { 0.0, 0.0, 9.0, 9.0 });
                 if (HasParts(type))
@@ -71,7 +71,7 @@ namespace RenteTix.Tests
                 v.Add(n);
                 if (HasParts(type))
                     v.AddRange(new object[] { 0, 1 });
-                if (type == 31)
+                if (type == (int)ShapeTypes.Multipatch)
                     v.AddRange(new object[] { (int)MultipatchPartTypes.OuterRing, (int)MultipatchPartTypes.InnerRing });
             }
             for (int i = 0; i < n; i++)
@@ -93,7 +93,7 @@ namespace RenteTix.Tests
 
         private static void AssertRecord(int type, int r, object shape)
         {
-            if (type == 0)
+            if (type == (int)ShapeTypes.NullShape)
             {
                 Assert.Null(shape);
                 return;
@@ -114,20 +114,19 @@ namespace RenteTix.Tests
                 PartsCollection parts = (PartsCollection)Get(shape, "Parts");
                 Assert.Equal(new[] { 0, 1 }, new[] { parts[0], parts[1] });
             }
-            if (type == 31)
+            if (type == (int)ShapeTypes.Multipatch)
             {
                 MultipatchPartsTypeCollection partTypes = ((Multipatch)shape).PartTypes;
                 Assert.Equal(new[] { MultipatchPartTypes.OuterRing, MultipatchPartTypes.InnerRing }, new[] { partTypes[0], partTypes[1] });
             }
             if (!IsSingle(type) && HasM(type))
             {
-                string[] names = type == 31 ? new[] { "ZRange1", "ZRange2", "MRange1", "MRange2" } : HasZ(type) ? new[] { "MinZ", "MaxZ", "MinM", "MaxM" } : new[] { "MinM", "MaxM" };
+                string[] names = type == (int)ShapeTypes.Multipatch ? new[] { "ZRange1", "ZRange2", "MRange1", "MRange2" } : HasZ(type) ? new[] { "MinZ", "MaxZ", "MinM", "MaxM" } : new[] { "MinM", "MaxM" };
                 Assert.Equal(new object[] { 1.0, 2.0, 3.0, 4.0 }.Skip(4 - names.Length), names.Select(name => Get(shape, name)));
             }
         }
 
-        // NullShape (a null record read one int too far) and Multipatch (ZRange2 never set)
-        // failed before the reader was mended.
+        // Every ShapeTypes value, NullShape and Multipatch included.
         public static IEnumerable<object[]> AllTypes => Enum.GetValues(typeof(ShapeTypes)).Cast<object>().Select(t => new[] { t });
 
         [Theory]
@@ -207,15 +206,15 @@ namespace RenteTix.Tests
             Assert.False(reader.MoveNext());
             reader.Close();
 
-            Assert.Equal(new[] { 50, 10, 64, 10 }, IndexOf(points));
-            Assert.Equal(new[] { 50, 50 }, IndexOf(lines));
+            Assert.Equal(new[] { 50, 10, 64, 10 }, ShxEntries(points));
+            Assert.Equal(new[] { 50, 50 }, ShxEntries(lines));
         }
 
         /// <summary>
         /// Checks both file length fields and that each .shx entry points at the .shp record of
         /// that number and content length; returns the entries (offset, length in 16-bit words).
         /// </summary>
-        private static int[] IndexOf(string shp)
+        private static int[] ShxEntries(string shp)
         {
             byte[] s = File.ReadAllBytes(shp), x = File.ReadAllBytes(Path.ChangeExtension(shp, ".shx"));
             Assert.Equal(s.Length / 2, ReadBigEndian(s, 24));

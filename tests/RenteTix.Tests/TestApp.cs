@@ -118,10 +118,10 @@ namespace RenteTix.Tests
 
         public static List<string> Run(Action<MainForm> command)
         {
-            return Run<MessageBoxDummy>(command, null);
+            return Run<NoDialog>(command, null);
         }
 
-        private class MessageBoxDummy : Form
+        private class NoDialog : Form
         {
         }
 
