@@ -195,26 +195,26 @@ namespace RenteTix.DotSpatialX.Symbology
         /// </summary>
         public string SaveAsString()
         {
-            var sb = Type + "|"
+            var text = Type + "|"
                 + SelectedRampIndex + "|"
                 + Field + "|"
                 + ClassCount + "|"
                 + Categories.Count;
 
-            sb += Environment.NewLine;
+            text += Environment.NewLine;
 
             foreach (var cat in Categories)
             {
-                sb += cat.SaveToString();
-                sb += Environment.NewLine;
+                text += cat.SaveToString();
+                text += Environment.NewLine;
             }
 
-            return sb;
+            return text;
         }
 
         /// <summary>
-        /// The reader must be positioned at the header line. It consumes exactly that line plus
-        /// CategoryCount category lines.
+        /// The reader must be positioned at the header line. It consumes exactly that line plus as
+        /// many category lines as the header's category count.
         /// </summary>
         public static EtSymbology LoadSymbologyFromString(StreamReader reader)
         {
@@ -222,10 +222,10 @@ namespace RenteTix.DotSpatialX.Symbology
             string[] splitline = line.Split('|');
             SymbologyType type = (SymbologyType) Enum.Parse(typeof (SymbologyType), splitline[0]);
             int rampIndex = Convert.ToInt32(splitline[1]);
-            string Field = splitline[2];
-            int ClassCount = Convert.ToInt32(splitline[3]);
-            int CategoryCount = Convert.ToInt32(splitline[4]);
-            System.Diagnostics.Debug.Assert(CategoryCount == ClassCount);
+            string field = splitline[2];
+            int classCount = Convert.ToInt32(splitline[3]);
+            int categoryCount = Convert.ToInt32(splitline[4]);
+            System.Diagnostics.Debug.Assert(categoryCount == classCount);
 
 
             EtSymbology symbology;
@@ -238,12 +238,12 @@ namespace RenteTix.DotSpatialX.Symbology
                 case SymbologyType.UniqueValues:
                     // These empty values only size the constructor's ramp. The categories built
                     // from them are cleared below.
-                    object[] uniqueVals = new object[ClassCount];
+                    object[] uniqueVals = new object[classCount];
                     symbology = new EtUniqueSymbology(splitline[2], uniqueVals, rampIndex);
                     break;
 
                 case SymbologyType.Classified:
-                    symbology = new EtClassifiedSymbology(0, 0, ClassCount, rampIndex);
+                    symbology = new EtClassifiedSymbology(0, 0, classCount, rampIndex);
                     break;
 
                 default:
@@ -252,14 +252,14 @@ namespace RenteTix.DotSpatialX.Symbology
 
             // The constructors take only some of the settings, so the saved values are set again
             // here.
-            symbology.Field = Field;
-            symbology.ClassCount = ClassCount;
+            symbology.Field = field;
+            symbology.ClassCount = classCount;
             symbology.SelectedRampIndex = rampIndex;
             // Whatever categories the constructor built are dropped, so that only the saved lines
             // make up the list.
             symbology.Categories.Clear();
 
-            for (int i = 0; i < CategoryCount; i++)
+            for (int i = 0; i < categoryCount; i++)
             {
                 string linecat = reader.ReadLine();
 

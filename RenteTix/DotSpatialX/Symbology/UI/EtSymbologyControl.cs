@@ -453,12 +453,12 @@ namespace RenteTix.DotSpatialX.Symbology.UI
             // Index -1 occurs when nothing is selected; only the background is drawn then.
             if (e.Index == -1) return;
 
-            Rectangle Outline = e.Bounds;
+            Rectangle outline = e.Bounds;
             // Shrinks the bounds by 2 pixels on every side; for example, a 200x18 area becomes
             // 196x14.
-            Outline.Inflate(-2, -2);
-            ColorRamp.Paint(ColorRamp.All[e.Index], 80, e.Graphics, Outline);
-            e.Graphics.DrawRectangle(Pens.Black, Outline);
+            outline.Inflate(-2, -2);
+            ColorRamp.Paint(ColorRamp.All[e.Index], 80, e.Graphics, outline);
+            e.Graphics.DrawRectangle(Pens.Black, outline);
             e.DrawFocusRectangle();
         }
 
