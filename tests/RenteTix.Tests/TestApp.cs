@@ -36,6 +36,9 @@ namespace RenteTix.Tests
 
         private static void Start()
         {
+            // The program keeps its settings and colour ramps under the user's configuration
+            // folder; the tests give it a folder of their own.
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", NewFolder());
             var thread = new Thread(() => typeof(MainForm).Assembly.EntryPoint.Invoke(null, null)) { IsBackground = true };
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
